@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class AnimationResumable : MonoBehaviour {
+	private Animation anim;
+	private string animName;
+	
+	private float timeBeforDisable = -1.0f;
+	
+	void Awake() {
+		anim = GetComponent<Animation>().animation;
+	}
+	
+	public void OnPauseAnim() {
+		// Cleared first, so resuming after a pause with nothing playing does nothing.
+		timeBeforDisable = -1.0f;
+		
+		if(anim != null && anim.isPlaying) {
+			animName = anim.animation.clip.name;
+			// Stores the time of the default clip.
+			timeBeforDisable = anim[ animName ].time;
+		}
+	}
+	
+	public void OnResumeAnim() {
+		// A negative value means there is nothing to resume. Speed is forced back to 1.
+		if( timeBeforDisable >= 0 ) {
+			anim[ animName ].speed = 1;
+			anim[ animName ].time = timeBeforDisable;
+			anim.Play(animName);
+		}
+	}
+}
