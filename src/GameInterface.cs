@@ -2111,7 +2111,7 @@ public class GameInterface : FSM_
 		{
 			// Normal missions, boss bonus missions and the other bonus missions each use a
 			// different reward page prefab.
-			string resource = (int)WorldConfiguration.CurrentMission.missionType == (int)WorldConfiguration.Mission.MissionType.NORMAL ?
+			string resource = (int)WorldConfiguration.CurrentMission.missionType == (int)WorldConfiguration.Mission.MissionType.DEFAULT ?
 				"RewardPage" :
 				WorldConfiguration.CurrentMission.missionType == WorldConfiguration.Mission.MissionType.BONUS_BOSS ?
 					"RewardBossPage" :
@@ -2331,7 +2331,7 @@ public class GameInterface : FSM_
 	void OnIngameEnter(float time)
 	{
 		// The top banner is used only on normal missions.
-		if(WorldConfiguration.CurrentMission.missionType == WorldConfiguration.Mission.MissionType.NORMAL
+		if(WorldConfiguration.CurrentMission.missionType == WorldConfiguration.Mission.MissionType.DEFAULT
 			&& AdsManager.Instance.CanShowUpperCenterBanner())
        		AdsManager.Instance.ShowBannerUpperCenter();
 		

@@ -3,8 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using ANMiniJSON;
-using PieceworkTools;
-using WorldsConfiguration;
 
 public class GameManager : MonoBehaviour {
 
@@ -262,7 +260,7 @@ public class GameManager : MonoBehaviour {
 
 		if (entity.Innocent) {
 			// innocent counter
-			if (WorldConfiguration.CurrentMission.missionType == WorldConfiguration.Mission.MissionType.NORMAL) {
+			if (WorldConfiguration.CurrentMission.missionType == WorldConfiguration.Mission.MissionType.DEFAULT) {
 				Vector2 flyerPos = Vector2.zero;
 				Vector3 p = gameCamera.camera.WorldToScreenPoint(enemyGo.transform.position + Vector3.up*0.7f);
 				flyerPos = GameInterface.ConvertScreenPosToUiPos(new Vector2(p.x, p.y));
@@ -284,10 +282,10 @@ public class GameManager : MonoBehaviour {
 			
 			innocentsHitCount++;
 			
-			if (WorldConfiguration.CurrentMission.missionType == WorldConfiguration.Mission.MissionType.NORMAL) {
+			if (WorldConfiguration.CurrentMission.missionType == WorldConfiguration.Mission.MissionType.DEFAULT) {
 				Health.HitData hitData = enemyGo.GetComponent<Health>().DeadHitData;
 				if (hitData.hitBy == Health.HitBy.SHURIKEN) {
-					if (hitData.shurikenId != Inventory.SHURIKEN_ID.DEFAULT && hitData.shurikenId != Inventory.SHURIKEN_ID.NONE) {
+					if (hitData.shurikenId != Inventory.SHURIKEN_ID.SHURIKEN_BASE && hitData.shurikenId != Inventory.SHURIKEN_ID.NONE) {
 						innocentsHitCountWithCollectable++;
 					}
 				}
@@ -322,7 +320,7 @@ public class GameManager : MonoBehaviour {
 							comboManager.IncreaseCombo();
 						}
 
-						if (hitData.shurikenId != Inventory.SHURIKEN_ID.DEFAULT && hitData.shurikenId != Inventory.SHURIKEN_ID.NONE) {
+						if (hitData.shurikenId != Inventory.SHURIKEN_ID.SHURIKEN_BASE && hitData.shurikenId != Inventory.SHURIKEN_ID.NONE) {
 							enemyKillerWithCollectable++;
 						}
 					}
@@ -1390,7 +1388,7 @@ Debug.Log("GARDAVIO ********* OK GameStarted *********");
 		// compared with.
 		for (int i = 0, imax = InventoryManager.Instance.ShurikenItems.Count; i < imax; i++) {
 			Inventory.ShurikenItem item = InventoryManager.Instance.ShurikenItems[i];
-			if (item.shurikenId != Inventory.SHURIKEN_ID.DEFAULT && item.owned) {
+			if (item.shurikenId != Inventory.SHURIKEN_ID.SHURIKEN_BASE && item.owned) {
 				shurikenOwnedCount++;
 			}
 		}

@@ -1,6 +1,5 @@
 using UnityEngine;
-using Inventory;
-using Modules.Ads.MobileAds.Scripts.Managers;
+using static Inventory;
 
 /// <summary>
 /// HUD overlay for one mission. Which widgets show depends on the mission type read in Awake and
@@ -141,7 +140,7 @@ public class HudPageController : MonoBehaviour
 		// The counters are placed either in the banner-row variant or in the regular variant,
 		// depending on whether an upper-centre ad banner is showing. The update methods return
 		// early while the fields are null, that is, outside BONUS_CLASSIC missions.
-		if(mission.missionType == WorldConfiguration.Mission.MissionType.BONUS_CLASSIC)
+		if(mission.missionType == WorldConfiguration.Mission.MissionType.DEFAULT)
 		{
 			bool isBannerUpperCenterActive = false;
 			if(AdsManager.Instance != null && AdsManager.Instance.IsBannerUpperCenterActive())
@@ -209,10 +208,10 @@ public class HudPageController : MonoBehaviour
 			timeGo.SetActive(false);
 		}
 		
-		weaponsOn =  mission.missionType == WorldConfiguration.Mission.MissionType.BONUS_CLASSIC || mission.missionType == WorldConfiguration.Mission.MissionType.BONUS_BOSS;
-		lifesOn = mission.missionType == WorldConfiguration.Mission.MissionType.BONUS_CLASSIC || mission.missionType == WorldConfiguration.Mission.MissionType.BONUS_BOSS;
+		weaponsOn =  mission.missionType == WorldConfiguration.Mission.MissionType.DEFAULT || mission.missionType == WorldConfiguration.Mission.MissionType.BONUS_BOSS;
+		lifesOn = mission.missionType == WorldConfiguration.Mission.MissionType.DEFAULT || mission.missionType == WorldConfiguration.Mission.MissionType.BONUS_BOSS;
 		
-		scoreGo.SetActive(mission.missionType == WorldConfiguration.Mission.MissionType.BONUS_CLASSIC || mission.missionType == WorldConfiguration.Mission.MissionType.BONUS_BOSS || mission.missionType == WorldConfiguration.Mission.MissionType.MINIGAME_LAUNCH);
+		scoreGo.SetActive(mission.missionType == WorldConfiguration.Mission.MissionType.DEFAULT || mission.missionType == WorldConfiguration.Mission.MissionType.BONUS_BOSS || mission.missionType == WorldConfiguration.Mission.MissionType.MINIGAME_LAUNCH);
 		comboGo.SetActive(scoreGo.activeSelf);
 		
 		if(!lifesOn)

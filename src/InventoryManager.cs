@@ -7,9 +7,7 @@ using System.Diagnostics;
 
 using Debug = UnityEngine.Debug;
 
-using Boomlagoon.JSON;
 
-using I2.Loc;
 
 using System;
 

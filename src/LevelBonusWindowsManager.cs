@@ -376,7 +376,7 @@ public class LevelBonusWindowsManager: MonoBehaviour {
 		// An empty list also counts as all closed. No new wave starts once the game is over.
 		if(closeCC == itemsLength) {
 			// RESPAWN DOOR
-			if(gameManager.GameOverType == GameManager.GameOver.NONE) {
+			if(gameManager.GameOverType == GameManager.GameOverTypes.None) {
 				IncreaseDifficulty();
 				InitDoorWave();
 			}

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Inventory;
+using static Inventory;
 
 public class PlayerData
 {

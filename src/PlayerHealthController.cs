@@ -43,7 +43,7 @@ public class PlayerHealthController : MonoBehaviour
 		gameInterface.StartHitFx2dEffect((hitData.hitBy != Health.HitBy.INNOCENT_HIT && hitData.hitBy != Health.HitBy.BOMB));
 		
 		// The ouch sound and the time penalty apply only while no game-over reason is set.
-		if (gameManager.GameOverType == GameManager.GameOverReason.NONE)
+		if (gameManager.GameOverType == GameManager.GameOverTypes.None)
 		{
 			AudioManager.Instance.PlaySound("PlayerOuch");
 

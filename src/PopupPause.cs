@@ -76,7 +76,7 @@ public class PopupPause : MonoBehaviour
 		// other bonuses get their own.
 		bool standardLevelExit = false;
 		WorldConfiguration.Mission mission = WorldConfiguration.CurrentMission;
-		if(mission.missionType == WorldConfiguration.Mission.MissionType.STANDARD_LEVEL)
+		if(mission.missionType == WorldConfiguration.Mission.MissionType.DEFAULT)
 		{
 			standardLevelExit = true;
 		}

@@ -145,8 +145,8 @@ public class PopupPurchaseConfirm : MonoBehaviour
     {
         if (hasQuantity)
         {
-            lessButton.State = quantity <= 1 ? UIButton.StateType.DISABLED : UIButton.StateType.UP;
-            moreButton.State = quantity >= maxQuantity ? UIButton.StateType.DISABLED : UIButton.StateType.UP;
+            lessButton.State = quantity <= 1 ? UIButton.StateType.Disabled : UIButton.StateType.Normal;
+            moreButton.State = quantity >= maxQuantity ? UIButton.StateType.Disabled : UIButton.StateType.Normal;
         }
     }
 

@@ -64,7 +64,7 @@ public class PopupQuitConfirm : MonoBehaviour
             WorldConfiguration.Mission currentMission = WorldConfiguration.CurrentMission;
             // Standard missions and bonus boss missions not yet passed count as standard levels;
             // both cost a life on quit.
-            if (currentMission.missionType == WorldConfiguration.Mission.MissionType.STANDARD)
+            if (currentMission.missionType == WorldConfiguration.Mission.MissionType.DEFAULT)
             {
                 standardLevel = true;
             }
@@ -103,7 +103,7 @@ public class PopupQuitConfirm : MonoBehaviour
         {
             bool standardLevel = false;
             WorldConfiguration.Mission currentMission = WorldConfiguration.CurrentMission;
-            if (currentMission.missionType == WorldConfiguration.Mission.MissionType.STANDARD)
+            if (currentMission.missionType == WorldConfiguration.Mission.MissionType.DEFAULT)
             {
                 standardLevel = true;
             }

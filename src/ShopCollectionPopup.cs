@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Prime31;
 
 /// <summary>
 /// Popup showing one shuriken collection's five slots. It either lets the player equip an owned

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Prime31;
 
 /// <summary>
 /// One tile in the shop or inventory grid. Exactly one item reference is expected to be set, and
@@ -91,7 +90,7 @@ public class ShopInventoryItem : MonoBehaviour
     /// </summary>
     public void Refresh()
 	{
-        if (shopPageController.pageType == ShopPage.SHOP)
+        if (shopPageController.pageType == ShopPageController.PageType.SHOP)
         {
             if (scrollItem != null)
                 SetupShopItem(scrollItem);

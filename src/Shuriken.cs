@@ -257,7 +257,7 @@ public class Shuriken : MonoBehaviour {
 				if (entity.Category == EntityManager.EntityCategory.NINJA_BOSS ||
 					entity.Category == EntityManager.EntityCategory.KUNOICI_BOSS)
 				{
-					if (gameManager.SpecialWeapon == GameManager.SpecialWeaponType.NONE)
+					if (gameManager.SpecialWeapon == Inventory.SCROLL_CATEGORY.NONE)
 					{
 						data.hitDamageValue = 2;
 					}
@@ -476,9 +476,8 @@ public class Shuriken : MonoBehaviour {
 		deflected = false;
 		
 		// Shurikens de la misión de ballestas en principio se ignoran entre ellos
-		if (shurikenType == ShurikenDatabase.ShurikenType.SHURIKEN_STAR || 
-			shurikenType == ShurikenDatabase.ShurikenType.SHURIKEN_DRAGON ||
-			kunaiType == KunaiDatabase.KunaiType.KUNAI)
+		if (shurikenType == ShurikenDatabase.ShurikenType.SHURIKEN_DRAGON ||
+			kunaiType == KunaiDatabase.KunaiType.KUNAI_BASE1)
 		{
 			// These ignores are global per layer pair and stay in place until
 			// EnableOtherShurikenCollision undoes them.

@@ -78,7 +78,7 @@ public class ShurikenDatabase : MonoBehaviour {
 		// is 4 with a shuriken-category special weapon, else 0. The pool for that entry was
 		// already built in Awake with the old value.
 		shurikenEquipments [2].poolCapacity = gameManager.SpecialWeaponEquipped != null
-												&& gameManager.SpecialWeaponEquipped.category == InventoryItem.SpecialWeaponCategory.SHURIKEN ? 4 : 0;
+												&& gameManager.SpecialWeaponEquipped.category == Inventory.SCROLL_CATEGORY.DRAGONSHURIKEN ? 4 : 0;
 		// Falls back to SHURIKEN_BASE when nothing is equipped; if several items are equipped, the
 		// last one in the list wins.
 		Inventory.SHURIKEN_ID id = Inventory.SHURIKEN_ID.SHURIKEN_BASE;

@@ -71,7 +71,7 @@ public class uiMissionIco : MonoBehaviour {
 			worldIdTxt.text = (missionId + 1).ToString();
 			worldIdTxt.gameObject.SetActive(!(missionType == WorldConfiguration.Mission.MissionType.BONUS_BOSS));
 			
-			if (missionType == WorldConfiguration.Mission.MissionType.LEVEL){
+			if (missionType == WorldConfiguration.Mission.MissionType.DEFAULT){
 				// At most one star sprite is shown, and only for 0 to 3 stars.
 				star0.SetActive(stars == 0 && !locked && !_unlockToShow);
 				star1.SetActive(stars == 1 && !locked && !_unlockToShow);
@@ -85,7 +85,7 @@ public class uiMissionIco : MonoBehaviour {
 			}
 			
 			lockGo.SetActive(locked || _unlockToShow);
-			ico.SetActive(missionType == WorldConfiguration.Mission.MissionType.LEVEL && !locked);
+			ico.SetActive(missionType == WorldConfiguration.Mission.MissionType.DEFAULT && !locked);
 			icoBonus.SetActive((missionType == WorldConfiguration.Mission.MissionType.BONUS_BREAKABLES || missionType == WorldConfiguration.Mission.MissionType.BONUS_WINDOWS) && !locked && !_unlockToShow);
 			icoBoss.SetActive(missionType == WorldConfiguration.Mission.MissionType.BONUS_BOSS && !locked && !_unlockToShow);
 			icoLocked.SetActive(locked || _unlockToShow);
@@ -147,7 +147,7 @@ public class uiMissionIco : MonoBehaviour {
 	/// later setups drop the lock.
 	/// </summary>
 	void UnlockedAnimShowMission() {
-		if (missionType == WorldConfiguration.Mission.MissionType.LEVEL){
+		if (missionType == WorldConfiguration.Mission.MissionType.DEFAULT){
 			star0.SetActive(stars == 0 && !locked);
 			star1.SetActive(stars == 1 && !locked);
 			star2.SetActive(stars == 2 && !locked);

@@ -1,0 +1,5 @@
+// shell: replaced by the Animator stand-in
+namespace UnityEngine
+{
+	public class Animator : Behaviour {}
+}

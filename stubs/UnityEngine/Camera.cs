@@ -1,0 +1,5 @@
+// shell: replaced by the camera stand-in
+namespace UnityEngine
+{
+	public class Camera : Behaviour {}
+}
