@@ -354,4 +354,8 @@ public class CameraStepMovementController : MonoBehaviour {
 		if(immediate)
 			intSpeed = intSpeedTo;
 	}
+	
+	// A trigger the camera enters, or one a BreakablesTrigger activates, starts the waves and boss steps waiting on it.
+	void OnTriggerEnter(Collider other) { OnSpawnTrigger(other.gameObject); }
+	void OnSpawnTrigger(GameObject triggerGo) { LevelRoot.Instance.BroadcastMessage("OnSpawnTriggerEntered", triggerGo, SendMessageOptions.DontRequireReceiver); }
 }

@@ -467,7 +467,7 @@ public class HudPageController : MonoBehaviour
 					{
 						((Component)LevelRoot.Instance).BroadcastMessage("OnEquipShuriken");
 					}
-					else if(gameManager.SpecialWeapon == SCROLL_CATEGORY.NONE)
+					else if(gameManager.SpecialWeapon == SCROLL_CATEGORY.DRAGONSHURIKEN)
 					{
 						shurikenInputController.InputEnabled = true;
 						shurikenLauncher.OnDisable();
@@ -564,7 +564,7 @@ public class HudPageController : MonoBehaviour
 			
 			gameManager.StartKunaiStorm(gameManager.GetSpecialWeaponElapsedTime(category));
 		}
-		else if(category == Inventory.SCROLL_CATEGORY.NONE)
+		else if(category == Inventory.SCROLL_CATEGORY.DRAGONSHURIKEN)
 		{
 			SA_Singleton<AchievementsManager>.instance.NotifyDragonShurikenUse();
 			

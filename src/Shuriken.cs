@@ -263,7 +263,7 @@ public class Shuriken : MonoBehaviour {
 					}
 				}
 				
-				data.hitBy = isKunai ? Health.HitBy.ENEMY_WEAPON_KUNAI : Health.HitBy.ENEMY_WEAPON_SHURIKEN;
+				data.hitBy = isKunai ? Health.HitBy.KUNAI : Health.HitBy.SHURIKEN;
 				
 				if (!isKunai)
 					data.shurikenId = this.shurikenId;

@@ -347,7 +347,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in objects.ToArray())
 				if (go.transform.parent == null && !go.dontDestroy && !go.destroyed) DestroyNow(go);
-			string file = System.IO.Path.Combine(Host.ContentPath, "Scenes", name + ".json");
+			string file = Host.SceneFile(name);
 			if (!System.IO.File.Exists(file))
 			{
 				Debug.LogError("Level '" + name + "' couldn't be loaded: no scene file " + file);

@@ -89,6 +89,22 @@ namespace UnityEngine
 		public string text;
 	}
 
+	// The bridge to Android's Java classes: there is no device here, so calls reach nothing and objects come back
+	// as further blank bridges.
+	public delegate void AndroidJavaRunnable();
+	public class AndroidJavaObject : IDisposable
+	{
+		public void Call(string methodName, params object[] args) {}
+		public T Call<T>(string methodName, params object[] args) { return Blank<T>(); }
+		public T GetStatic<T>(string fieldName) { return Blank<T>(); }
+		static T Blank<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject() : default(T); }
+		public void Dispose() {}
+	}
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) {}
+	}
+
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute {}

@@ -154,6 +154,7 @@ namespace UnityEngine
 		internal static Type FindType(string name)
 		{
 			if (types.TryGetValue(name, out Type t)) return t;
+			LoadReferences();
 			foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				t = asm.GetType(name) ?? asm.GetType("UnityEngine." + name);
@@ -161,6 +162,22 @@ namespace UnityEngine
 			}
 			if (t == null) throw new FormatException("unknown component type " + name);
 			return types[name] = t;
+		}
+
+		// The game's scripts may not be loaded yet: load what the running program references (as Unity loads the
+		// script assemblies before the first scene).
+		static bool referencesLoaded;
+		static void LoadReferences()
+		{
+			if (referencesLoaded) return;
+			referencesLoaded = true;
+			Queue<Assembly> todo = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+			HashSet<string> seen = new HashSet<string>();
+			while (todo.Count > 0)
+				foreach (AssemblyName n in todo.Dequeue().GetReferencedAssemblies())
+					if (!n.Name.StartsWith("System") && !n.Name.StartsWith("Microsoft") && seen.Add(n.Name))
+						try { todo.Enqueue(Assembly.Load(n)); }
+						catch (IOException) {}
 		}
 
 		static void Fill(object target, JsonElement e, Context ctx)

@@ -16,6 +16,9 @@ namespace UnityEngine
 			set { dataPath = value; PlayerPrefs.Unload(); }
 		}
 		public static string ContentPath = AppContext.BaseDirectory;
+		// Maps a level name to the scene file that stands in for it (Scenes/<name>.json).
+		public static Func<string, string> SceneAlias = name => name;
+		internal static string SceneFile(string name) { return Path.Combine(ContentPath, "Scenes", SceneAlias(name) + ".json"); }
 		public static RuntimePlatform Platform = RuntimePlatform.Android;
 		public static SystemLanguage Language = SystemLanguage.English;
 		public static bool QuitRequested { get; internal set; }
@@ -169,7 +172,7 @@ namespace UnityEngine
 		public static void LoadLevel(string name) { Engine.pendingLevel = name; }
 		public static bool CanStreamedLevelBeLoaded(string name)
 		{
-			return File.Exists(Path.Combine(Host.ContentPath, "Scenes", name + ".json"));
+			return File.Exists(Host.SceneFile(name));
 		}
 		public static void Quit()
 		{

@@ -1,0 +1,147 @@
+// The host's part: boots scene `startup` and turns commands into frames of simulated time and input:
+// wait <seconds>, tap <name or path>, swipe <x0> <y0> <x1> <y1>, throw <name>, key <KeyCode>, show, quit.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+public static class GameHost
+{
+	public const float FrameTime = 1 / 30f;
+
+	public static void Boot(string dataPath)
+	{
+		Host.Reset();
+		if (dataPath != null) Host.DataPath = dataPath;
+		Host.ContentPath = AppContext.BaseDirectory;
+		Host.LoadScene("startup");
+	}
+
+	// Runs one command; false when the program should end.
+	public static bool Execute(string line, TextWriter output)
+	{
+		string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		if (w.Length == 0) return true;
+		switch (w[0])
+		{
+			case "quit": return false;
+			case "wait": Host.Run(F(w[1])); break;
+			case "tap": if (!Tap(Rest(w))) output.WriteLine("no button " + Rest(w)); break;
+			case "swipe": Swipe(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); break;
+			case "throw": if (!Throw(Rest(w))) output.WriteLine("no object " + Rest(w)); break;
+			case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); Host.Step(FrameTime); break;
+			case "show": output.Write(Show()); break;
+			default: output.WriteLine("unknown command " + w[0]); break;
+		}
+		return !Host.QuitRequested;
+	}
+
+	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+	static string Rest(string[] w) { return string.Join(" ", w, 1, w.Length - 1); }
+
+	// The pixel position of a UI object (UI units are 1/100 of the 960x640 layout around the screen centre).
+	static Vector2 UiToPixels(Vector3 p)
+	{
+		float s = Screen.height / 6.4f;
+		return new Vector2(Screen.width * 0.5f + p.x * s, Screen.height * 0.5f + p.y * s);
+	}
+
+	public static UIButton FindButton(string name)
+	{
+		GameObject front = UIManager.Instance == null ? null : UIManager.Instance.FrontPopup;
+		UIButton found = null;
+		foreach (GameObject go in Host.Objects)
+		{
+			UIButton b = go.GetComponent<UIButton>();
+			if (b == null || !go.activeInHierarchy || (go.name != name && !Path(go).EndsWith("/" + name))) continue;
+			if (front != null && go.transform.IsChildOf(front.transform)) return b;
+			if (found == null) found = b;
+		}
+		return found;
+	}
+
+	public static bool Tap(string name)
+	{
+		UIButton b = FindButton(name);
+		if (b == null) return false;
+		Vector2 p = UiToPixels(b.transform.position);
+		Host.Touch(0, TouchPhase.Began, p);
+		Host.Step(FrameTime);
+		Host.Touch(0, TouchPhase.Ended, p);
+		Host.Step(FrameTime);
+		return true;
+	}
+
+	// A quick stroke: Began, two Moved frames, Ended (the throw reads the last Moved point).
+	public static void Swipe(Vector2 from, Vector2 to)
+	{
+		Host.Touch(0, TouchPhase.Began, from);
+		Host.Step(1 / 60f);
+		Host.Touch(0, TouchPhase.Moved, Vector2.Lerp(from, to, 0.5f));
+		Host.Step(1 / 60f);
+		Host.Touch(0, TouchPhase.Moved, to);
+		Host.Step(1 / 60f);
+		Host.Touch(0, TouchPhase.Ended, to);
+		Host.Step(1 / 60f);
+	}
+
+	// A swipe from the bottom centre of the screen (the throw area) towards the object's screen position.
+	public static bool Throw(string name)
+	{
+		GameObject target = null;
+		foreach (GameObject go in Host.Objects)
+			if (go.activeInHierarchy && (go.name == name || Path(go).EndsWith("/" + name))) { target = go; break; }
+		if (target == null || Camera.main == null) return false;
+		Vector3 s = Camera.main.WorldToScreenPoint(target.transform.position);
+		Swipe(new Vector2(Screen.width * 0.5f, 40f), new Vector2(s.x, s.y));
+		return true;
+	}
+
+	static string Path(GameObject go)
+	{
+		string p = go.name;
+		for (Transform t = go.transform.parent; t != null; t = t.parent) p = t.name + "/" + p;
+		return p;
+	}
+
+	// The screen: the scene, the interface state, then each active text and button, front popup first.
+	public static string Show()
+	{
+		StringBuilder sb = new StringBuilder();
+		sb.AppendLine("scene: " + Application.loadedLevelName);
+		GameObject ui = GameObject.FindGameObjectWithTag("interface");
+		if (ui != null) sb.AppendLine("state: " + StateName(ui.GetComponent<GameInterface>().State));
+		GameObject front = UIManager.Instance == null ? null : UIManager.Instance.FrontPopup;
+		HashSet<GameObject> shown = new HashSet<GameObject>();
+		if (front != null)
+		{
+			sb.AppendLine("popup: " + front.name);
+			List(front.transform, sb, shown);
+		}
+		foreach (GameObject go in new List<GameObject>(Host.Objects))
+			if (go.transform.parent == null) List(go.transform, sb, shown);
+		return sb.ToString();
+	}
+
+	static void List(Transform t, StringBuilder sb, HashSet<GameObject> shown)
+	{
+		if (!t.gameObject.activeInHierarchy || !shown.Add(t.gameObject)) return;
+		UITextField field = t.GetComponent<UITextField>();
+		TextMesh mesh = t.GetComponent<TextMesh>();
+		string text = field != null ? field.text : mesh != null ? mesh.text : null;
+		if (!string.IsNullOrEmpty(text)) sb.AppendLine("  text " + t.name + ": " + text.Replace("\n", " "));
+		UIButton b = t.GetComponent<UIButton>();
+		if (b != null) sb.AppendLine("  button " + t.name + (b.State == UIButton.StateType.Disabled ? " (disabled)" : ""));
+		foreach (Transform c in t) List(c, sb, shown);
+	}
+
+	static string StateName(int state)
+	{
+		foreach (FieldInfo f in typeof(GameInterface).GetFields(BindingFlags.Public | BindingFlags.Static))
+			if (f.FieldType == typeof(int) && (int)f.GetValue(null) == state) return f.Name;
+		return state.ToString();
+	}
+}

@@ -1,0 +1,4 @@
+public enum CURRENCY_TYPE {
+	COINS,
+	EURO
+}

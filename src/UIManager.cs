@@ -1,0 +1,79 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+// The popup stack and the flyers on screen. It also hands each frame's touches to the UIButtons.
+public class UIManager : MonoBehaviour {
+	public float baseScreenWidth = 960f;
+	public float baseScreenHeight = 640f;
+	public Camera UICamera;
+
+	static UIManager instance;
+	List<GameObject> popups = new List<GameObject>();
+	List<GameObject> flyers = new List<GameObject>();
+
+	public static UIManager Instance {
+		get { return instance; }
+	}
+
+	// The popup added last and still open; null when none is.
+	public GameObject FrontPopup {
+		get {
+			popups.RemoveAll(p => p == null);
+			return popups.Count > 0 ? popups[popups.Count - 1] : null;
+		}
+	}
+
+	void Awake() {
+		instance = this;
+	}
+
+	void Update() {
+		UIButton.HandleTouches();
+	}
+
+	// Shows the popup in front. A pausing popup is pushed before the clock pauses, so GameInterface.OnPause finds
+	// it in front and stacks no pause popup over it.
+	public void AddPopup(GameObject popup, bool pausing = false) {
+		popups.Remove(popup);
+		popups.Add(popup);
+		popup.SetActive(true);
+		if(pausing)
+			TimeManager.Instance.TimeSource.Pause();
+	}
+
+	public void RemovePopup(GameObject popup) {
+		popups.Remove(popup);
+	}
+
+	public void ClearsPopups() {
+		foreach(GameObject popup in popups)
+			Destroy(popup);
+		popups.Clear();
+	}
+
+	// Flyers destroy themselves when their time is up, so the list skips destroyed ones.
+	public void AddFlyer(GameObject flyer) {
+		flyers.RemoveAll(f => f == null);
+		flyers.Add(flyer);
+	}
+
+	public void HideFlyers() {
+		SetFlyersActive(false);
+	}
+
+	public void ShowFlyers() {
+		SetFlyersActive(true);
+	}
+
+	void SetFlyersActive(bool active) {
+		foreach(GameObject flyer in flyers)
+			if(flyer != null)
+				flyer.SetActive(active);
+	}
+
+	public void ClearFlyers() {
+		foreach(GameObject flyer in flyers)
+			Destroy(flyer);
+		flyers.Clear();
+	}
+}

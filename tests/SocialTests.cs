@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Sign-in, achievements, cloud save and purchases, through the game's wrappers over the stand-ins.
+public class SocialTests
+{
+	static string NewDataPath()
+	{
+		return Path.Combine(Path.GetTempPath(), "social-tests-" + Guid.NewGuid().ToString("N"));
+	}
+
+	// Boots scene startup as the example does and runs frames until the game has started.
+	static GameInterface StartGame(string dataPath)
+	{
+		GameManager.GameStarted = false;
+		GameHost.Boot(dataPath);
+		for (int i = 0; i < 3000 && !GameManager.GameStarted; i++)
+			Host.Step(GameHost.FrameTime);
+		Assert.True(GameManager.GameStarted);
+		return GameObject.FindGameObjectWithTag("interface").GetComponent<GameInterface>();
+	}
+
+	[Fact]
+	public void GuestProgressGoesToThePlayerWhoSignsIn()
+	{
+		GameHost.Boot(NewDataPath());
+		Assert.Equal("guest", LoginManager.instance.PlayerId);
+		PlayerData.Load(LoginManager.instance.PlayerId);
+		PlayerData.CoinsEarn = 40;
+		PlayerData.Coins = 40;
+		PlayerData.Save(LoginManager.instance.PlayerId);
+		Assert.Equal(40, PlayerPrefs.GetInt("guestcheathere"));
+
+		LoginManager.instance.Init();
+
+		string player = GooglePlayConnection.StandInPlayerId;
+		Assert.True(LoginManager.instance.IsReady);
+		Assert.True(LoginManager.instance.IsPlayerConnected);
+		Assert.Equal(player, LoginManager.instance.PlayerId);
+		Assert.Equal(40, PlayerPrefs.GetInt(player + "cheathere"));
+		Assert.False(PlayerPrefs.HasKey("guestcheathere"));
+	}
+
+	[Fact]
+	public void CountedAchievementIsReportedWhenItsTotalReachesTheThreshold()
+	{
+		GameHost.Boot(NewDataPath());
+		LoginManager.instance.Init();
+		AchievementsManager.instance.Init();
+
+		AchievementsManager.instance.NotifyManekiNeko(6);
+		Assert.False(GooglePlayManager.instance.IsAchievementUnlocked("achievement_maneki_neko_10"));
+		AchievementsManager.instance.NotifyManekiNeko(4);
+		Assert.True(GooglePlayManager.instance.IsAchievementUnlocked("achievement_maneki_neko_10"));
+	}
+
+	[Fact]
+	public void CloudSnapshotThatDiffersReachesTheChoicePopup()
+	{
+		string dataPath = NewDataPath();
+		StartGame(dataPath);
+		// The cloud copy gets 100 coins; the local progress then spends them.
+		PlayerData.CoinsEarn += 100;
+		PlayerData.Coins += 100;
+		GoogleSavedGameManager.instance.SaveGame();
+		PlayerData.CoinsSpent += 100;
+		PlayerData.Coins -= 100;
+		PlayerData.Save(LoginManager.instance.PlayerId);
+
+		StartGame(dataPath);
+
+		PopupGoogleSavedGames popup = (PopupGoogleSavedGames)UnityEngine.Object.FindObjectOfType(typeof(PopupGoogleSavedGames));
+		Assert.NotNull(popup);
+		Assert.True(popup.gameObject.activeSelf);
+		Assert.Equal((PlayerData.Coins + 100).ToString(), popup.cloudGame["co"]);
+	}
+
+	[Fact]
+	public void CoinPackPurchaseEndsUnpaidUnlessATestPaysIt()
+	{
+		GameInterface gameInterface = StartGame(NewDataPath());
+		gameInterface.GoToShop(ShopPageController.PageType.SHOP);
+		Host.Run(1f);
+		int coins = PlayerData.Coins;
+		Inventory.CoinPackItem pack = InventoryManager.Instance.CoinPackItems[0];
+
+		gameInterface.GetShopPageController().OnBuyRelease(pack);
+		Host.Run(0.5f);
+
+		Assert.Equal(coins, PlayerData.Coins);
+		PopupPurchasingFeedback feedback = (PopupPurchasingFeedback)UnityEngine.Object.FindObjectOfType(typeof(PopupPurchasingFeedback));
+		Assert.Contains("not paid", feedback.feedbackTextfield.text);
+
+		Billing.SetPaidForTest(pack.id);
+		gameInterface.GetShopPageController().OnBuyRelease(pack);
+		Host.Run(0.5f);
+		Assert.True(PlayerData.Coins > coins);
+	}
+}
