@@ -17,7 +17,20 @@ public static class GameHost
 		Host.Reset();
 		if (dataPath != null) Host.DataPath = dataPath;
 		Host.ContentPath = AppContext.BaseDirectory;
+		Host.SceneAlias = LevelFor;
 		Host.LoadScene("startup");
+	}
+
+	// Every mission of a type loads the one stand-in level of that type (Scenes/level_<type>.json); a boss
+	// mission, the level of its boss (level_bonus_boss_<boss>.json).
+	static string LevelFor(string scene)
+	{
+		if (WorldConfiguration.worlds != null)
+			foreach (WorldConfiguration.World world in WorldConfiguration.worlds)
+				foreach (WorldConfiguration.Mission m in world.missions)
+					if (m.sceneName == scene)
+						return ("level_" + m.missionType + (m.missionIcon == WorldConfiguration.Mission.MissionIcon.NONE ? "" : "_" + m.missionIcon)).ToLowerInvariant();
+		return scene;
 	}
 
 	// Runs one command; false when the program should end.

@@ -38,6 +38,8 @@ public class MinigameLaunchManager : MonoBehaviour {
 
 	void Awake() {
 		instance = this;
+		gameManager = GameObject.FindGameObjectWithTag("gameManagers").GetComponent<GameManager>();
+		gameInterface = GameObject.FindGameObjectWithTag("interface").GetComponent<GameInterface>();
 	}
 
 	void OnDestroy() {
@@ -45,8 +47,6 @@ public class MinigameLaunchManager : MonoBehaviour {
 	}
 
 	void OnLevelStarted() {
-		gameManager = GameObject.FindGameObjectWithTag("gameManagers").GetComponent<GameManager>();
-		gameInterface = GameObject.FindGameObjectWithTag("interface").GetComponent<GameInterface>();
 		comboManager = LevelRoot.Instance.GetComponent<ComboManager>();
 		objects = new List<ObjectLaunched>();
 		foreach(GameObject go in GameObject.FindGameObjectsWithTag("launchObj"))
@@ -55,7 +55,6 @@ public class MinigameLaunchManager : MonoBehaviour {
 		hits = 0;
 		prizesReached = 0;
 		lastLaunchTime = TimeManager.GetTime;
-		gameInterface.UpdateMinigameLaunchBar(0.0f);
 	}
 
 	bool Playing {
@@ -77,14 +76,14 @@ public class MinigameLaunchManager : MonoBehaviour {
 		if(!Playing)
 			return;
 
-		if(ol.type == ObjectLaunched.ObjectType.MALUS) {
+		if(ol.objectType == ObjectLaunched.ObjectType.MALUS) {
 			gameManager.ShowMinigameMalusFlyer(ol.gameObject);
 			AddError();
-		} else if(ol.type == ObjectLaunched.ObjectType.TIME_BONUS) {
+		} else if(ol.objectType == ObjectLaunched.ObjectType.TIME_BONUS) {
 			LevelRoot.Instance.BroadcastMessage("BeginRallenty", new RallentyManager.RallentyData(slowMotionCoeff, slowMotionTime), SendMessageOptions.DontRequireReceiver);
 			gameInterface.StartMinigameLaunchRallenty(slowMotionTime);
 			gameManager.ShowMinigameTimeBonusFlyer(ol.gameObject);
-		} else if(ol.type == ObjectLaunched.ObjectType.LIFE_BONUS) {
+		} else if(ol.objectType == ObjectLaunched.ObjectType.LIFE_BONUS) {
 			if(errors > 0 && --errors < 3)
 				gameInterface.RemoveMinigameError(errors);
 			gameManager.ShowMinigameLifeBonusFlyer(ol.gameObject);
@@ -99,7 +98,7 @@ public class MinigameLaunchManager : MonoBehaviour {
 	}
 
 	public void OnObjectLost(ObjectLaunched ol) {
-		if(Playing && ol.type == ObjectLaunched.ObjectType.NORMAL)
+		if(Playing && ol.objectType == ObjectLaunched.ObjectType.NORMAL)
 			AddError();
 	}
 

@@ -8,7 +8,7 @@ public class ObjectLaunched : MonoBehaviour {
 
 	public enum ObjectType { NORMAL, MALUS, TIME_BONUS, LIFE_BONUS }
 
-	public ObjectType type;
+	public ObjectType objectType;
 	public int score = 1;
 	public Vector3 launchVel = new Vector3(0.0f, 9.0f, 0.0f);
 	// Seconds a shot takes to reach it: how far ahead GetFuturePos looks at normal speed.

@@ -27,7 +27,8 @@ public class UIManager : MonoBehaviour {
 		instance = this;
 	}
 
-	void Update() {
+	// After every Update, so a page or popup a button opens starts before the interface first drives it.
+	void LateUpdate() {
 		UIButton.HandleTouches();
 	}
 
