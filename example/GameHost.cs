@@ -101,14 +101,20 @@ public static class GameHost
 		Host.Step(1 / 60f);
 	}
 
-	// A swipe from the bottom centre of the screen (the throw area) towards the object's screen position.
+	// A swipe from the bottom centre of the screen (the throw area) towards the screen position of the object's
+	// collider centre (its pivot when it has none).
 	public static bool Throw(string name)
 	{
 		GameObject target = null;
 		foreach (GameObject go in Host.Objects)
 			if (go.activeInHierarchy && (go.name == name || Path(go).EndsWith("/" + name))) { target = go; break; }
 		if (target == null || Camera.main == null) return false;
-		Vector3 s = Camera.main.WorldToScreenPoint(target.transform.position);
+		Vector3 aim = target.transform.position;
+		Collider c = target.GetComponentInChildren<Collider>();
+		if (c is CapsuleCollider capsule) aim = c.transform.TransformPoint(capsule.center);
+		else if (c is BoxCollider box) aim = c.transform.TransformPoint(box.center);
+		else if (c is SphereCollider sphere) aim = c.transform.TransformPoint(sphere.center);
+		Vector3 s = Camera.main.WorldToScreenPoint(aim);
 		Swipe(new Vector2(Screen.width * 0.5f, 40f), new Vector2(s.x, s.y));
 		return true;
 	}

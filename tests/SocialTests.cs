@@ -1,31 +1,21 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // Sign-in, achievements, cloud save and purchases, through the game's wrappers over the stand-ins.
 public class SocialTests
 {
-	static string NewDataPath()
-	{
-		return Path.Combine(Path.GetTempPath(), "social-tests-" + Guid.NewGuid().ToString("N"));
-	}
-
 	// Boots scene startup as the example does and runs frames until the game has started.
 	static GameInterface StartGame(string dataPath)
 	{
-		GameManager.GameStarted = false;
-		GameHost.Boot(dataPath);
-		for (int i = 0; i < 3000 && !GameManager.GameStarted; i++)
-			Host.Step(GameHost.FrameTime);
-		Assert.True(GameManager.GameStarted);
-		return GameObject.FindGameObjectWithTag("interface").GetComponent<GameInterface>();
+		Play.Boot(dataPath);
+		Play.Until(() => GameManager.GameStarted, 100, "game started");
+		return Play.Interface;
 	}
 
 	[Fact]
 	public void GuestProgressGoesToThePlayerWhoSignsIn()
 	{
-		GameHost.Boot(NewDataPath());
+		Play.Boot();
 		Assert.Equal("guest", LoginManager.instance.PlayerId);
 		PlayerData.Load(LoginManager.instance.PlayerId);
 		PlayerData.CoinsEarn = 40;
@@ -46,7 +36,7 @@ public class SocialTests
 	[Fact]
 	public void CountedAchievementIsReportedWhenItsTotalReachesTheThreshold()
 	{
-		GameHost.Boot(NewDataPath());
+		Play.Boot();
 		LoginManager.instance.Init();
 		AchievementsManager.instance.Init();
 
@@ -59,8 +49,8 @@ public class SocialTests
 	[Fact]
 	public void CloudSnapshotThatDiffersReachesTheChoicePopup()
 	{
-		string dataPath = NewDataPath();
-		StartGame(dataPath);
+		string dataPath = Play.Boot();
+		Play.Until(() => GameManager.GameStarted, 100, "game started");
 		// The cloud copy gets 100 coins; the local progress then spends them.
 		PlayerData.CoinsEarn += 100;
 		PlayerData.Coins += 100;
@@ -80,7 +70,7 @@ public class SocialTests
 	[Fact]
 	public void CoinPackPurchaseEndsUnpaidUnlessATestPaysIt()
 	{
-		GameInterface gameInterface = StartGame(NewDataPath());
+		GameInterface gameInterface = StartGame(null);
 		gameInterface.GoToShop(ShopPageController.PageType.SHOP);
 		Host.Run(1f);
 		int coins = PlayerData.Coins;
