@@ -4,7 +4,7 @@ using Xunit;
 public class StartTests
 {
 	[Fact]
-	public void BootShowsIntroPreloaderAndStartPageAndPlayOpensTheWorlds()
+	public void BootShowsIntroPreloaderAndStartPageAndPlayReachesTheFirstMission()
 	{
 		Play.Boot();
 		Host.Step(GameHost.FrameTime);
@@ -16,6 +16,17 @@ public class StartTests
 
 		Play.Tap("PlayBtn");
 		Play.UntilState(GameInterface.WorldsPage, 5);
+		Host.Run(2);
+		Play.Tap("NEXT"); // the welcome tutorial
+		Host.Run(1);
+		Play.Tap("CLOSE");
+		Host.Run(1);
+		Play.Tap("tapToEnterBtn");
+		Host.Run(2);
+		Play.Tap("uiMission(Clone)");
+		Play.UntilState(GameInterface.IngamePage, 10);
+		Assert.Equal("Level_1_1", Application.loadedLevelName);
+		Assert.Contains("button pauseBtn", GameHost.Show());
 		Assert.Empty(Host.Errors);
 	}
 }

@@ -6,10 +6,15 @@
 // Default) stops and rewinds at the end, so isPlaying goes false; Loop and PingPong keep playing (time keeps
 // growing, events fire each cycle); ClampForever keeps playing with normalizedTime >= 1. Speed 0 freezes a clip
 // (no time, no events, no end). playAutomatically (default true) plays "clip" on enable if nothing plays;
-// disabling stops all. Resource fields (clip lengths default to 1; list events in time order):
+// disabling stops all. A clip's curves are kept to what the views need, as steps: "keys" switch a child (path ""
+// for the object itself) active or inactive and "moves" set its local position; the last key at or before the
+// clip's time holds (the first before it), applied while the clip plays and on Play and Sample. Resource fields
+// (clip lengths default to 1; list events and keys in time order):
 //   { "type": "Animation", "clip": "popupAnim", "playAutomatically": true,
 //     "clips": [ { "name": "popupAnim", "length": 0.5, "wrap": "Once",
-//                  "events": [ { "time": 0.5, "function": "StopAnimEvent", "param": "" } ] } ] }
+//                  "events": [ { "time": 0.5, "function": "StopAnimEvent", "param": "" } ],
+//                  "keys": [ { "time": 0, "path": "Step2", "active": false } ],
+//                  "moves": [ { "time": 0.5, "path": "holder", "pos": [0, 0, 0] } ] } ] }
 using System;
 using System.Collections.Generic;
 
@@ -42,11 +47,41 @@ namespace UnityEngine
 		}
 	}
 
+	[Serializable]
+	public class AnimationKey
+	{
+		public float time;
+		public string path = "";
+		public bool active;
+		public Vector3 pos;
+	}
+
 	public class AnimationClip : Object
 	{
 		public float length = 1f;
 		public WrapMode wrap;
 		public List<AnimationEvent> events = new List<AnimationEvent>();
+		public List<AnimationKey> keys = new List<AnimationKey>();
+		public List<AnimationKey> moves = new List<AnimationKey>();
+
+		// Applies the step curves at time t to the object holding the Animation.
+		internal void Apply(Transform root, float t)
+		{
+			foreach (AnimationKey k in Holding(keys, t)) root.Find(k.path)?.gameObject.SetActive(k.active);
+			foreach (AnimationKey k in Holding(moves, t))
+			{
+				Transform c = k.path.Length == 0 ? root : root.Find(k.path);
+				if (c != null) c.localPosition = k.pos;
+			}
+		}
+
+		static IEnumerable<AnimationKey> Holding(List<AnimationKey> list, float t)
+		{
+			Dictionary<string, AnimationKey> held = new Dictionary<string, AnimationKey>();
+			foreach (AnimationKey k in list)
+				if (k.time <= t || !held.ContainsKey(k.path)) held[k.path] = k;
+			return held.Values;
+		}
 	}
 
 	public class AnimationState
@@ -134,6 +169,7 @@ namespace UnityEngine
 			foreach (AnimationState o in States.Values)
 				if (o != s) Rewind(o);
 			s.playing = true;
+			s.clip.Apply(transform, s.time);
 			return true;
 		}
 
@@ -155,8 +191,11 @@ namespace UnityEngine
 			s.time = 0;
 		}
 
-		// Nothing to apply: the clips have no curves.
-		public void Sample() {}
+		public void Sample()
+		{
+			foreach (AnimationState s in States.Values)
+				if (s.playing) s.clip.Apply(transform, s.time);
+		}
 
 		internal override void EngineUpdate()
 		{
@@ -166,6 +205,7 @@ namespace UnityEngine
 				float from = s.time, to = s.time + Time.deltaTime * s.speed;
 				WrapMode wrap = s.clip.wrap;
 				s.time = to;
+				s.clip.Apply(transform, wrap == WrapMode.Loop || wrap == WrapMode.PingPong ? to % s.length : Math.Min(to, s.length));
 				AnimationEvent.Fire(gameObject, s.clip.events, from, to, s.length, wrap == WrapMode.Loop || wrap == WrapMode.PingPong, () => s.playing && s.time == to);
 				if (s.playing && s.time == to && (wrap == WrapMode.Default || wrap == WrapMode.Once) && to >= s.length) Rewind(s);
 			}
