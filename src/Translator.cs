@@ -101,6 +101,7 @@ public class Translator : MonoBehaviour {
         language = language.ToLower();
         }
       }
+    else language = PlayerPrefs.GetString("lang");
     
     
     Debug.Log("LOCALE *** GetLocaleLanguage = " +language);

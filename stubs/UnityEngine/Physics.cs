@@ -218,6 +218,9 @@ namespace UnityEngine
 		{
 			gravity = new Vector3(0f, -9.81f, 0f);
 			Array.Clear(ignoredLayers, 0, 32);
+			// The project's layer collision matrix (with the layer names in Math.cs): kunai thrown together from
+			// one point do not collide with each other.
+			IgnoreLayerCollision(LayerMask.NameToLayer("kunai"), LayerMask.NameToLayer("kunai"), true);
 			ignoredPairs.Clear();
 			touching.Clear();
 		}
