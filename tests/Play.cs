@@ -14,7 +14,8 @@ public static class Play
 	public static string Boot(string dataPath = null)
 	{
 		dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid());
-		GameManager.GameStarted = false; // a static the previous boot in this process left set
+		GameManager.GameStarted = false; // statics the previous boot in this process left set
+		Scroller.ScrollersInputEnabled = true;
 		GameHost.Boot(dataPath);
 		return dataPath;
 	}

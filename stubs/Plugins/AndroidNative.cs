@@ -163,21 +163,26 @@ public enum AN_PlusBtnSize { SIZE_STANDARD }
 
 public enum AN_PlusBtnAnnotation { ANNOTATION_NONE }
 
-// The native +1 button: shown on creation, it keeps its place and visibility. No one can press a
-// native button here, so ButtonClicked is never raised.
+// The native +1 button: shown on creation, it keeps its place and visibility. There is no screen to
+// press it on: Press (the player's +1 on the last button created) raises ButtonClicked while it shows.
 public class AN_PlusButton
 {
+	public static AN_PlusButton Last { get; private set; }
 	public bool IsShowing { get; private set; }
 	public int X { get; private set; }
 	public int Y { get; private set; }
 
-#pragma warning disable 67
 	public event Action ButtonClicked;
-#pragma warning restore 67
 
 	public AN_PlusButton(string url, AN_PlusBtnSize size, AN_PlusBtnAnnotation annotation)
 	{
 		IsShowing = true;
+		Last = this;
+	}
+
+	public void Press()
+	{
+		if (IsShowing && ButtonClicked != null) ButtonClicked();
 	}
 
 	public void Show() { IsShowing = true; }
