@@ -4,7 +4,7 @@ using System.Collections.Generic;
 // A touch that begins inside the button's BoxCollider2D presses it; ending inside releases it, ending outside (or
 // cancelled) releases it outside. Each event sends its method name (set in the view, empty for none) to target,
 // with the button as argument. A touch presses one button: the front one (lowest z, then the one enabled last), and
-// only within the front popup while a popup is open. Optional children normal/over/disabled show the state.
+// only within the front popup, or in front of it, while a popup is open. Optional children normal/over/disabled show the state.
 public class UIButton : MonoBehaviour {
 	public enum StateType {
 		Normal,
@@ -74,10 +74,9 @@ public class UIButton : MonoBehaviour {
 	}
 
 	static UIButton ButtonAt(Vector2 pixelPos) {
-		GameObject front = UIManager.Instance.FrontPopup;
 		UIButton found = null;
 		foreach(UIButton button in buttons)
-			if(button.Contains(pixelPos) && (front == null || button.transform.IsChildOf(front.transform))
+			if(button.Contains(pixelPos) && UIManager.Instance.Reaches(button.transform)
 			   && (found == null || button.transform.position.z <= found.transform.position.z))
 				found = button;
 		return found;

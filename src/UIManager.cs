@@ -52,6 +52,18 @@ public class UIManager : MonoBehaviour {
 		popups.Clear();
 	}
 
+	// While a popup is open a touch reaches its buttons, and those in no popup that are not behind it (a tutorial
+	// shown over it), not the page under it nor the popups it covers.
+	internal bool Reaches(Transform button) {
+		GameObject front = FrontPopup;
+		if(front == null || button.IsChildOf(front.transform))
+			return true;
+		foreach(GameObject popup in popups)
+			if(popup != null && button.IsChildOf(popup.transform))
+				return false;
+		return button.position.z <= front.transform.position.z;
+	}
+
 	// Flyers destroy themselves when their time is up, so the list skips destroyed ones.
 	public void AddFlyer(GameObject flyer) {
 		flyers.RemoveAll(f => f == null);

@@ -335,6 +335,28 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void HowToPlayOverThePausedGameTakesItsTapsAndReturnsToSettings()
+	{
+		Mission(0, 1);
+		Play.Tap("pauseBtn");
+		Host.Run(1);
+		Play.Tap("settingsBtn");
+		Host.Run(1);
+		Play.Tap("helpBtn");
+		Host.Run(0.5f);
+		Assert.True(Play.Interface.IsTutorialActive());
+		for (int lesson = 0; lesson < 9; lesson++)
+		{
+			Host.Run(1.1f);
+			Play.Tap(lesson < 8 ? "Lesson" + lesson + "/NEXT" : "Lesson8/EXIT");
+		}
+		Host.Run(1);
+		Assert.False(Play.Interface.IsTutorialActive());
+		Assert.Equal("PopupSettings(Clone)", Front.name);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void RestartSpendsALifeAndReplaysAndIsRefusedAtTheLastLife()
 	{
 		GameManager game = Mission(0, 1, ("lifes", 2));
