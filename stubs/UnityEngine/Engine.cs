@@ -15,7 +15,7 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction {}
-	public class AsyncOperation : YieldInstruction { public bool isDone { get { return true; } } }
+	public class AsyncOperation : YieldInstruction {}
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;

@@ -9,7 +9,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		public Material material = new Material();
 		public Material[] materials = new Material[] { new Material() };
-		public Material sharedMaterial;
 		public bool castShadows, receiveShadows;
 	}
 	public class MeshRenderer : Renderer {}
@@ -59,7 +58,6 @@ namespace UnityEngine
 	{
 		public Color color = Color.white;
 		public void SetColor(string propertyName, Color c) { color = c; }
-		public Color GetColor(string propertyName) { return color; }
 	}
 	public class Texture : Object {}
 	public enum TextureFormat { ARGB32, RGB24, RGBA32 }
@@ -78,7 +76,6 @@ namespace UnityEngine
 	{
 		public Mesh mesh;
 		public Matrix4x4 transform;
-		public int subMeshIndex;
 	}
 	public class MeshFilter : Component
 	{

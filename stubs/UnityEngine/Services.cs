@@ -108,8 +108,6 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return keys.Contains(key.ToString()); }
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key.ToString()) && !prevKeys.Contains(key.ToString()); }
-		public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key.ToString()) && prevKeys.Contains(key.ToString()); }
-		public static bool GetKey(string name) { return GetKey(Code(name)); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(Code(name)); }
 		static KeyCode Code(string name)
 		{
@@ -228,8 +226,6 @@ namespace UnityEngine
 	{
 		internal static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
 
-		public static Object Load(string path) { return Load(path, typeof(GameObject)); }
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type type)
 		{
 			if (cache.TryGetValue((path, type), out Object found)) return found;
@@ -257,7 +253,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { if (Host.Verbose) Console.Error.WriteLine(message); }
-		public static void LogWarning(object message) { Log(message); }
 		public static void LogError(object message)
 		{
 			Host.Errors.Add(message + "");
