@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -14,17 +15,8 @@ public class LevelTests
 	// Boots with the tutorials already seen (and the given saved values) and reaches the start page.
 	static void ToStartPage(params (string key, int value)[] saved)
 	{
-		Host.Reset();
-		Host.DataPath = Path.Combine(Path.GetTempPath(), "level-" + Guid.NewGuid());
-		foreach (string tutorial in new[] { "welcome", "swipe" })
-			PlayerPrefs.SetInt(Pid + "tut_" + tutorial, 1);
-		foreach (string tutorial in new[] { "firstbreackables", "firstwindows", "firstreward" })
-			PlayerPrefs.SetInt(Pid + "tut_" + tutorial, 0);
-		PlayerPrefs.SetInt("minigame_played", 5);
-		foreach ((string key, int value) in saved)
-			PlayerPrefs.SetInt(Pid + key, value);
-		PlayerPrefs.Save();
-		Play.ToStartPage(Host.DataPath);
+		(string, int)[] seen = { ("tut_firstbreackables", 0), ("tut_firstwindows", 0), ("tut_firstreward", 0) };
+		Play.ToStartPage(Play.Saved(seen.Concat(saved).ToArray()));
 	}
 
 	static void ToWorldsPage(params (string key, int value)[] saved)

@@ -49,6 +49,22 @@ public static class Play
 		return gameManager;
 	}
 
+	// A fresh data folder holding saved data: the signed-in player's values (keys after the player id, in order, the
+	// welcome and swipe tutorials already seen first) and the minigame offer already over.
+	public static string Saved(params (string key, int value)[] saved)
+	{
+		Host.Reset();
+		Host.DataPath = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid());
+		string pid = GooglePlayConnection.StandInPlayerId;
+		PlayerPrefs.SetInt(pid + "tut_welcome", 1);
+		PlayerPrefs.SetInt(pid + "tut_swipe", 1);
+		PlayerPrefs.SetInt("minigame_played", 5);
+		foreach ((string key, int value) in saved)
+			PlayerPrefs.SetInt(pid + key, value);
+		PlayerPrefs.Save();
+		return Host.DataPath;
+	}
+
 	// Boots and reaches the start page.
 	public static string ToStartPage(string dataPath = null)
 	{

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -14,19 +15,11 @@ public class ShopTests
 	// opens the worlds page.
 	static void ToWorldsPage(int coins, params (string key, int value)[] saved)
 	{
-		Host.Reset();
-		Host.DataPath = Path.Combine(Path.GetTempPath(), "shop-" + Guid.NewGuid());
-		PlayerPrefs.SetInt(Pid + "cheathere", coins);
-		PlayerPrefs.SetInt(Pid + "c_ea", coins);
-		PlayerPrefs.SetInt(Pid + "tut_welcome", 1);
-		PlayerPrefs.SetInt(Pid + "tut_swipe", 1);
+		List<(string, int)> data = new List<(string, int)> { ("cheathere", coins), ("c_ea", coins) };
 		foreach (string tutorial in new[] { "firstshop", "firstshopcoll", "firstshopscrolls", "firstshopelix", "firstshopcoinpack", "firstinvent", "firstinventshuri", "firstinventscrolls", "firstinventcoll" })
-			PlayerPrefs.SetInt(Pid + "tut_" + tutorial, 0);
-		PlayerPrefs.SetInt("minigame_played", 5);
-		foreach ((string key, int value) in saved)
-			PlayerPrefs.SetInt(Pid + key, value);
-		PlayerPrefs.Save();
-		Play.ToStartPage(Host.DataPath);
+			data.Add(("tut_" + tutorial, 0));
+		data.AddRange(saved);
+		Play.ToStartPage(Play.Saved(data.ToArray()));
 		Play.Tap("PlayBtn");
 		Play.UntilState(GameInterface.WorldsPage, 5);
 	}

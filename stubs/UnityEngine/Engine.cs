@@ -66,34 +66,31 @@ namespace UnityEngine
 		// ---- messages ----
 		internal static void Send(GameObject go, string name, object arg, SendMessageOptions options)
 		{
-			bool found = false;
-			if (go.activeInHierarchy)
-				foreach (Component c in go.components.ToArray())
-					if (c is MonoBehaviour mb && !mb.destroyed) found |= Call(mb, name, arg);
-			if (!found && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + name + " has no receiver! (" + go.name + ")");
+			Deliver(new[] { go }, "SendMessage", go, name, arg, options);
 		}
 		internal static void Broadcast(GameObject go, string name, object arg, SendMessageOptions options)
 		{
 			List<GameObject> all = new List<GameObject>();
 			Subtree(go, all, true);
+			Deliver(all, "BroadcastMessage", go, name, arg, options);
+		}
+		internal static void Upwards(GameObject go, string name, object arg, SendMessageOptions options)
+		{
+			List<GameObject> all = new List<GameObject>();
+			for (Transform t = go.transform; t != null; t = t.parent) all.Add(t.go);
+			Deliver(all, "SendMessageUpwards", go, name, arg, options);
+		}
+
+		// Calls the method on every script of the active targets, disabled ones too.
+		static void Deliver(IEnumerable<GameObject> targets, string kind, GameObject go, string name, object arg, SendMessageOptions options)
+		{
 			bool found = false;
-			foreach (GameObject o in all)
+			foreach (GameObject o in targets)
 				if (o.activeInHierarchy)
 					foreach (Component c in o.components.ToArray())
 						if (c is MonoBehaviour mb && !mb.destroyed) found |= Call(mb, name, arg);
 			if (!found && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + name + " has no receiver! (" + go.name + ")");
-		}
-		internal static void Upwards(GameObject go, string name, object arg, SendMessageOptions options)
-		{
-			bool found = false;
-			for (Transform t = go.transform; t != null; t = t.parent)
-				if (t.go.activeInHierarchy)
-					foreach (Component c in t.go.components.ToArray())
-						if (c is MonoBehaviour mb && !mb.destroyed) found |= Call(mb, name, arg);
-			if (!found && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + name + " has no receiver! (" + go.name + ")");
+				Debug.LogError(kind + " " + name + " has no receiver! (" + go.name + ")");
 		}
 
 		// The object and its descendants (only the active-self ones below it when activeOnly).
