@@ -80,12 +80,18 @@ public static class GameHost
 	{
 		UIButton b = FindButton(name);
 		if (b == null) return false;
-		Vector2 p = UiToPixels(b.transform.position);
+		TapAt(b.transform.position);
+		return true;
+	}
+
+	// A touch Began and Ended at a point of the UI.
+	public static void TapAt(Vector3 uiPosition)
+	{
+		Vector2 p = UiToPixels(uiPosition);
 		Host.Touch(0, TouchPhase.Began, p);
 		Host.Step(FrameTime);
 		Host.Touch(0, TouchPhase.Ended, p);
 		Host.Step(FrameTime);
-		return true;
 	}
 
 	// A quick stroke: Began, two Moved frames, Ended (the throw reads the last Moved point).

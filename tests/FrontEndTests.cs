@@ -191,9 +191,7 @@ public class FrontEndTests
 	{
 		Play.ToStartPage();
 		PlayerData.TutorialWelcome = true;
-		Play.Tap("PlayBtn");
-		Play.UntilState(GameInterface.WorldsPage, 5);
-		Host.Run(2f);
+		Play.ToWorlds(2f);
 		Assert.Contains("text titleTxt: Garden", GameHost.Show());
 		Assert.Null(GameHost.FindButton("arrowLeftBtn"));
 		Assert.NotNull(GameHost.FindButton("tapToEnterBtn"));
@@ -215,9 +213,7 @@ public class FrontEndTests
 	public void WelcomeTutorialClosesWithNextAndCloseAndDoesNotComeBack()
 	{
 		Play.ToStartPage();
-		Play.Tap("PlayBtn");
-		Play.UntilState(GameInterface.WorldsPage, 5);
-		Host.Run(1.5f);
+		Play.ToWorlds(1.5f);
 		Assert.True(Play.Interface.IsTutorialActive());
 		Assert.Contains("text Step1: Welcome, ninja!", GameHost.Show());
 		Assert.True(Paused);
@@ -234,9 +230,7 @@ public class FrontEndTests
 		Play.Tap("backBtn");
 		Play.UntilState(GameInterface.StartPage, 5);
 		Host.Run(1f);
-		Play.Tap("PlayBtn");
-		Play.UntilState(GameInterface.WorldsPage, 5);
-		Host.Run(1.5f);
+		Play.ToWorlds(1.5f);
 		Assert.False(Play.Interface.IsTutorialActive());
 	}
 }

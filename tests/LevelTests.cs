@@ -22,8 +22,7 @@ public class LevelTests
 	static void ToWorldsPage(params (string key, int value)[] saved)
 	{
 		ToStartPage(saved);
-		Play.Tap("PlayBtn");
-		Play.UntilState(GameInterface.WorldsPage, 5);
+		Play.ToWorlds();
 		Play.Tap("tapToEnterBtn");
 		Host.Run(2);
 	}
@@ -34,18 +33,7 @@ public class LevelTests
 		return Play.Mission(world, mission);
 	}
 
-	// A tap on one object's button (the mission icons all share one name).
-	static void TapAt(GameObject go)
-	{
-		float s = Screen.height / 6.4f;
-		Vector3 p = go.transform.position;
-		Vector2 pixel = new Vector2(Screen.width * 0.5f + p.x * s, Screen.height * 0.5f + p.y * s);
-		Host.Touch(0, TouchPhase.Began, pixel);
-		Host.Step(GameHost.FrameTime);
-		Host.Touch(0, TouchPhase.Ended, pixel);
-		Host.Step(GameHost.FrameTime);
-	}
-
+	// The mission icon numbered so (the icons all share one name, so they are tapped by position).
 	static GameObject MissionIcon(int number)
 	{
 		foreach (GameObject go in Host.Objects)
@@ -101,11 +89,11 @@ public class LevelTests
 	public void ALockedMissionDoesNotStartAndAnOpenOneStartsWithoutCostingALife()
 	{
 		ToWorldsPage();
-		TapAt(MissionIcon(2));
+		GameHost.TapAt(MissionIcon(2).transform.position);
 		Host.Run(2);
 		Assert.Equal(GameInterface.WorldsPage, Play.State);
 
-		TapAt(MissionIcon(1));
+		GameHost.TapAt(MissionIcon(1).transform.position);
 		Play.UntilState(GameInterface.IngamePage, 10);
 		Assert.Equal("Level_1_1", Application.loadedLevelName);
 		Assert.Equal(0, PlayerPrefs.GetInt(Pid + "ctMission", -1));
@@ -118,7 +106,7 @@ public class LevelTests
 	public void WithNoLivesTheMissionAsksForAVideoThatGivesALife()
 	{
 		ToWorldsPage(("lifes", 0));
-		TapAt(MissionIcon(1));
+		GameHost.TapAt(MissionIcon(1).transform.position);
 		Host.Run(1);
 		Assert.Equal("PopupNoLivesLeft(Clone)", Front.name);
 		Assert.Equal(GameInterface.WorldsPage, Play.State);
@@ -255,7 +243,7 @@ public class LevelTests
 		Play.Tap("tapToEnterBtn");
 		Host.Run(2);
 		GameObject icon = MissionIcon(3);
-		TapAt(icon);
+		GameHost.TapAt(icon.transform.position);
 		Host.Run(1);
 		Assert.Equal(GameInterface.WorldsPage, Play.State);
 		UITextField countdown = icon.GetComponent<uiMissionIco>().bonusLockedByDateTxt;

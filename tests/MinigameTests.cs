@@ -52,9 +52,7 @@ public class MinigameTests
 		Play.ToStartPage();
 		PlayerData.TutorialWelcome = true;
 		GiveCoins(20);
-		Play.Tap("PlayBtn");
-		Play.UntilState(GameInterface.WorldsPage, 5);
-		Host.Run(2f);
+		Play.ToWorlds(2f);
 		string shown = GameHost.Show();
 		Assert.Contains("text titleTxt: Minigames", shown);
 		Assert.Contains("text LessonPreShop: Try the minigame!", shown);
@@ -79,9 +77,7 @@ public class MinigameTests
 		Play.Tap("backBtn");
 		Play.UntilState(GameInterface.StartPage, 5);
 		Host.Run(1f);
-		Play.Tap("PlayBtn");
-		Play.UntilState(GameInterface.WorldsPage, 5);
-		Host.Run(2f);
+		Play.ToWorlds(2f);
 		Assert.False(Play.Interface.IsTutorialActive());
 		Assert.Equal((1, 1), (PlayerPrefs.GetInt("prop_tot"), PlayerPrefs.GetInt("event_prop_minigame")));
 
@@ -104,9 +100,7 @@ public class MinigameTests
 	{
 		Play.ToStartPage();
 		PlayerData.TutorialWelcome = true;
-		Play.Tap("PlayBtn");
-		Play.UntilState(GameInterface.WorldsPage, 5);
-		Host.Run(2f);
+		Play.ToWorlds(2f);
 		Assert.False(Play.Interface.IsTutorialActive());
 		Assert.Equal((0, 1), (PlayerPrefs.GetInt("prop_tot"), PlayerPrefs.GetInt("event_prop_minigame")));
 

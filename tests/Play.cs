@@ -65,6 +65,14 @@ public static class Play
 		return Host.DataPath;
 	}
 
+	// Plays from the start page to the worlds page and lets it settle for the given seconds.
+	public static void ToWorlds(float settle = 0)
+	{
+		Tap("PlayBtn");
+		UntilState(GameInterface.WorldsPage, 5);
+		Host.Run(settle);
+	}
+
 	// Boots and reaches the start page.
 	public static string ToStartPage(string dataPath = null)
 	{

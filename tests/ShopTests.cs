@@ -20,8 +20,7 @@ public class ShopTests
 			data.Add(("tut_" + tutorial, 0));
 		data.AddRange(saved);
 		Play.ToStartPage(Play.Saved(data.ToArray()));
-		Play.Tap("PlayBtn");
-		Play.UntilState(GameInterface.WorldsPage, 5);
+		Play.ToWorlds();
 	}
 
 	// Taps a button and lets the doors or popup animations play.

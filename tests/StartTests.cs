@@ -14,9 +14,7 @@ public class StartTests
 		Host.Run(1);
 		Assert.Contains("button PlayBtn", GameHost.Show());
 
-		Play.Tap("PlayBtn");
-		Play.UntilState(GameInterface.WorldsPage, 5);
-		Host.Run(2);
+		Play.ToWorlds(2);
 		Play.Tap("NEXT"); // the welcome tutorial
 		Host.Run(1);
 		Play.Tap("CLOSE");
