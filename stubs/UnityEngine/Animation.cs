@@ -67,6 +67,7 @@ namespace UnityEngine
 		// Applies the step curves at time t to the object holding the Animation.
 		internal void Apply(Transform root, float t)
 		{
+			if (keys.Count == 0 && moves.Count == 0) return;
 			foreach (AnimationKey k in Holding(keys, t)) root.Find(k.path)?.gameObject.SetActive(k.active);
 			foreach (AnimationKey k in Holding(moves, t))
 			{
