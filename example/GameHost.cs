@@ -1,5 +1,5 @@
 // The host's part: boots scene `startup` and turns commands into frames of simulated time and input:
-// wait <seconds>, tap <name or path>, swipe <x0> <y0> <x1> <y1>, throw <name>, key <KeyCode>, show, quit.
+// wait <seconds>, tap <name or path> (or PlusOneButton), swipe <x0> <y0> <x1> <y1>, throw <name>, key <KeyCode>, show, quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -76,8 +76,18 @@ public static class GameHost
 		return found;
 	}
 
+	// The native +1 button (AN_PlusButton) shows outside the game's views; `tap PlusOneButton` is the player's +1.
+	public const string PlusOneButton = "PlusOneButton";
+	static bool PlusOneShowing { get { return AN_PlusButton.Last != null && AN_PlusButton.Last.IsShowing; } }
+
 	public static bool Tap(string name)
 	{
+		if (name == PlusOneButton && PlusOneShowing)
+		{
+			AN_PlusButton.Last.Press();
+			Host.Step(FrameTime);
+			return true;
+		}
 		UIButton b = FindButton(name);
 		if (b == null) return false;
 		TapAt(b.transform.position);
@@ -146,6 +156,7 @@ public static class GameHost
 			sb.AppendLine("popup: " + front.name);
 			List(front.transform, sb, shown);
 		}
+		if (PlusOneShowing) sb.AppendLine("  button " + PlusOneButton + " (native +1)");
 		foreach (GameObject go in new List<GameObject>(Host.Objects))
 			if (go.transform.parent == null) List(go.transform, sb, shown);
 		return sb.ToString();
@@ -159,7 +170,8 @@ public static class GameHost
 		string text = field != null ? field.text : mesh != null ? mesh.text : null;
 		if (!string.IsNullOrEmpty(text)) sb.AppendLine("  text " + t.name + ": " + text.Replace("\n", " "));
 		UIButton b = t.GetComponent<UIButton>();
-		if (b != null) sb.AppendLine("  button " + t.name + (b.State == UIButton.StateType.Disabled ? " (disabled)" : ""));
+		Vector2 at = UiToPixels(t.position);
+		if (b != null) sb.AppendLine("  button " + t.name + (b.State == UIButton.StateType.Disabled ? " (disabled)" : "") + string.Format(CultureInfo.InvariantCulture, " at {0:0} {1:0}", at.x, at.y));
 		foreach (Transform c in t) List(c, sb, shown);
 	}
 

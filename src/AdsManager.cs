@@ -425,7 +425,7 @@ public class AdsManager : MonoBehaviour
 
     private void CreateBannerBottomCenter(bool showOnLoad)
     {
-        bannerBottomCenter = AndroidAdMobController.instance.CreateAdBanner(TextAnchor.UpperCenter, GADBannerSize.BANNER);
+        bannerBottomCenter = AndroidAdMobController.instance.CreateAdBanner(TextAnchor.LowerCenter, GADBannerSize.BANNER);
 
         bannerBottomCenter.ShowOnLoad = showOnLoad;
 

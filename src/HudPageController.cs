@@ -139,7 +139,7 @@ public class HudPageController : MonoBehaviour
 		
 		// The counters are placed either in the banner-row variant or in the regular variant,
 		// depending on whether an upper-centre ad banner is showing. The update methods return
-		// early while the fields are null, that is, outside BONUS_CLASSIC missions.
+		// early while the fields are null, that is, outside DEFAULT missions.
 		if(mission.missionType == WorldConfiguration.Mission.MissionType.DEFAULT)
 		{
 			bool isBannerUpperCenterActive = false;

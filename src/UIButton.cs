@@ -4,7 +4,8 @@ using System.Collections.Generic;
 // A touch that begins inside the button's BoxCollider2D presses it; ending inside releases it, ending outside (or
 // cancelled) releases it outside. Each event sends its method name (set in the view, empty for none) to target,
 // with the button as argument. A touch presses one button: the front one (lowest z, then the one enabled last), and
-// only within the front popup, or in front of it, while a popup is open. Optional children normal/over/disabled show the state.
+// only within the tutorial on screen, or within the front popup or in front of it while a popup is open. Optional
+// children normal/over/disabled show the state.
 public class UIButton : MonoBehaviour {
 	public enum StateType {
 		Normal,

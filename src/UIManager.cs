@@ -10,6 +10,7 @@ public class UIManager : MonoBehaviour {
 	static UIManager instance;
 	List<GameObject> popups = new List<GameObject>();
 	List<GameObject> flyers = new List<GameObject>();
+	List<GameObject> hiddenFlyers = new List<GameObject>();
 
 	public static UIManager Instance {
 		get { return instance; }
@@ -52,9 +53,12 @@ public class UIManager : MonoBehaviour {
 		popups.Clear();
 	}
 
-	// While a popup is open a touch reaches its buttons, and those in no popup that are not behind it (a tutorial
-	// shown over it), not the page under it nor the popups it covers.
+	// While a tutorial is on screen a touch reaches only its buttons. While a popup is open a touch reaches its
+	// buttons, and those in no popup that are not behind it, not the page under it nor the popups it covers.
 	internal bool Reaches(Transform button) {
+		TutorialPopup tutorial = (TutorialPopup)FindObjectOfType(typeof(TutorialPopup));
+		if(tutorial != null)
+			return button.IsChildOf(tutorial.transform);
 		GameObject front = FrontPopup;
 		if(front == null || button.IsChildOf(front.transform))
 			return true;
@@ -71,17 +75,19 @@ public class UIManager : MonoBehaviour {
 	}
 
 	public void HideFlyers() {
-		SetFlyersActive(false);
-	}
-
-	public void ShowFlyers() {
-		SetFlyersActive(true);
-	}
-
-	void SetFlyersActive(bool active) {
 		foreach(GameObject flyer in flyers)
+			if(flyer != null && flyer.activeSelf) {
+				hiddenFlyers.Add(flyer);
+				flyer.SetActive(false);
+			}
+	}
+
+	// Shows again only the flyers HideFlyers hid, not those that had already hidden themselves.
+	public void ShowFlyers() {
+		foreach(GameObject flyer in hiddenFlyers)
 			if(flyer != null)
-				flyer.SetActive(active);
+				flyer.SetActive(true);
+		hiddenFlyers.Clear();
 	}
 
 	public void ClearFlyers() {

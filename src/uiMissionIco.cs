@@ -52,9 +52,7 @@ public class uiMissionIco : MonoBehaviour {
 		stars = _stars;
 		if (missionType == WorldConfiguration.Mission.MissionType.MINIGAME_LAUNCH)
 		{
-			// Reads the mission from WorldConfiguration.CurrentWorld, not _worldId, so the two
-			// must refer to the same world.
-			WorldConfiguration.Mission mission = WorldConfiguration.CurrentWorld.missions[missionId];
+			WorldConfiguration.Mission mission = WorldConfiguration.Worlds[worldId].missions[missionId];
 			minigameTitle.text = Translator.Instance.GetText("minigame_volley");
 			minigameBestScorelabel.text = Translator.Instance.GetText("record");
 			// Shows "-" when there is no positive best score.

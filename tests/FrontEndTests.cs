@@ -217,6 +217,10 @@ public class FrontEndTests
 		Assert.True(Play.Interface.IsTutorialActive());
 		Assert.Contains("text Step1: Welcome, ninja!", GameHost.Show());
 		Assert.True(Paused);
+		// Under the tutorial the page behind it takes no touches.
+		Play.Tap("backBtn");
+		Host.Run(1f);
+		Assert.Equal(GameInterface.WorldsPage, Play.State);
 
 		Play.Tap("NEXT");
 		Host.Run(1.5f);

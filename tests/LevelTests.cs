@@ -298,6 +298,8 @@ public class LevelTests
 	public void PauseButtonStopsTheClockUntilResume()
 	{
 		Mission(0, 1);
+		Play.Until(() => GameHost.Show().Contains("text Go: Go!"), 5, "Go");
+		Host.Run(1.5f);
 		Play.Tap("pauseBtn");
 		Host.Run(1);
 		Assert.Equal("PopupPause(Clone)", Front.name);
@@ -311,6 +313,8 @@ public class LevelTests
 		Assert.Null(Front);
 		Assert.False(Paused);
 		Assert.True(TimeManager.GetTime > clock);
+		// The Ready flyer that had hidden itself stays hidden.
+		Assert.DoesNotContain("text Ready", GameHost.Show());
 		Assert.Empty(Host.Errors);
 	}
 

@@ -221,5 +221,17 @@ public class MinigameTests
 		Play.ToStartPage(data);
 		Assert.Equal(coins, PlayerData.Coins);
 		Assert.Equal(score, WorldConfiguration.worlds[2].missions[0].bestscore);
+		// After the restart the minigame's icon shows its own record, not one of the Garden's.
+		Play.ToWorlds(1.5f);
+		Play.Tap("NEXT");
+		Host.Run(1.5f);
+		Play.Tap("CLOSE");
+		Host.Run(1);
+		for (int i = 0; i < 2; i++)
+		{
+			Play.Tap("arrowRightBtn");
+			Host.Run(2);
+		}
+		Assert.Contains("text bestScore: " + score, GameHost.Show());
 	}
 }

@@ -18,11 +18,10 @@ public class OnlineTests
 		Host.Run(0.5f);
 		Assert.NotNull(Front.GetComponent<PopupGooglePlayGames>());
 
-		// The stand-in service writes what its own screens would show to the log.
-		TextWriter stderr = Console.Error;
+		// The stand-in service writes what its own screens would show on standard output.
+		TextWriter stdout = Console.Out;
 		StringWriter log = new StringWriter();
-		Console.SetError(log);
-		Host.Verbose = true;
+		Console.SetOut(log);
 		try
 		{
 			Play.Tap("Leaderboards");
@@ -31,8 +30,7 @@ public class OnlineTests
 		}
 		finally
 		{
-			Host.Verbose = false;
-			Console.SetError(stderr);
+			Console.SetOut(stdout);
 		}
 		Assert.Contains("leaderboard " + LeaderboardsManager.LEADERBOARD_NAME, log.ToString());
 		Assert.Contains("achievements unlocked", log.ToString());

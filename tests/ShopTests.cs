@@ -108,12 +108,11 @@ public class ShopTests
 		TapAndShow("Item2/ico", 0.5f);
 		Assert.Equal(new[] { Inventory.SHURIKEN_ID.SHURIKEN_CLASSIC_2 }, InventoryManager.Instance.ShurikenItems.Where(s => s.equipped).Select(s => s.shurikenId));
 
-		TextWriter console = Console.Error;
+		TextWriter console = Console.Out;
 		StringWriter log = new StringWriter();
-		Console.SetError(log);
-		Host.Verbose = true;
+		Console.SetOut(log);
 		try { TapAndShow("ShareBtn", 0.5f); }
-		finally { Host.Verbose = false; Console.SetError(console); }
+		finally { Console.SetOut(console); }
 		Assert.Contains("Share stand-in: New collection!: I completed the Classic collection!", log.ToString());
 
 		TapAndShow("ExitBtn");
@@ -158,7 +157,7 @@ public class ShopTests
 		Assert.Empty(Host.Errors);
 	}
 
-	// The shuriken itself comes only from the native +1 button, whose stand-in never clicks.
+	// The shuriken itself comes only from the native +1 button, which the player taps through the host.
 	[Fact]
 	public void GooglePlusShurikenIsGrantedByThePlusButtonAndNotByCancel()
 	{
@@ -172,9 +171,8 @@ public class ShopTests
 		Assert.Null(Front);
 		Assert.False(Shuriken(Inventory.SHURIKEN_ID.GOOGLEPLUS_SHURIKEN).owned);
 
-		TapAndShow("item_4/holder/getItBtn", 1);
-		AN_PlusButton.Last.Press();
-		Host.Run(1);
+		Assert.Contains("button PlusOneButton", TapAndShow("item_4/holder/getItBtn", 1));
+		TapAndShow("PlusOneButton", 1);
 		Assert.Null(Front);
 		Assert.True(Shuriken(Inventory.SHURIKEN_ID.GOOGLEPLUS_SHURIKEN).owned);
 		Assert.True(Shuriken(Inventory.SHURIKEN_ID.GOOGLEPLUS_SHURIKEN).equipped);

@@ -1,6 +1,7 @@
 // Stands in for the "Google Mobile Ad" (AdMob) plugin: AndroidAdMobController, GoogleMobileAdBanner,
 // GADBannerSize, GADInAppResolution. Nothing is drawn: banners and interstitials load on the next frame,
-// banners keep their shown state, an interstitial opens and closes when shown.
+// banners keep their shown state, an interstitial opens and closes when shown. A banner shown or hidden and an
+// interstitial are one line on standard output.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,14 +19,25 @@ public class GoogleMobileAdBanner
 	public Action<GoogleMobileAdBanner> OnLoadedAction { get; set; }
 	public Action<GoogleMobileAdBanner> OnFailedLoadingAction { get; set; }
 
-	public GoogleMobileAdBanner(int id)
+	private readonly TextAnchor anchor;
+
+	public GoogleMobileAdBanner(int id, TextAnchor anchor)
 	{
 		this.id = id;
+		this.anchor = anchor;
 	}
 
-	public void Show() { IsOnScreen = true; }
+	public void Show()
+	{
+		IsOnScreen = true;
+		Console.WriteLine("AdMob stand-in: banner " + id + " shown at " + anchor);
+	}
 
-	public void Hide() { IsOnScreen = false; }
+	public void Hide()
+	{
+		IsOnScreen = false;
+		Console.WriteLine("AdMob stand-in: banner " + id + " hidden");
+	}
 
 	// A new ad replaces the old one in place: nothing changes on screen here.
 	public void Refresh() {}
@@ -34,7 +46,7 @@ public class GoogleMobileAdBanner
 	{
 		IsLoaded = true;
 		if (ShowOnLoad)
-			IsOnScreen = true;
+			Show();
 		if (OnLoadedAction != null)
 			OnLoadedAction(this);
 	}
@@ -62,7 +74,7 @@ public class AndroidAdMobController : SA_Singleton<AndroidAdMobController>
 
 	public GoogleMobileAdBanner CreateAdBanner(TextAnchor anchor, GADBannerSize size)
 	{
-		GoogleMobileAdBanner banner = new GoogleMobileAdBanner(nextBannerId++);
+		GoogleMobileAdBanner banner = new GoogleMobileAdBanner(nextBannerId++, anchor);
 		banners.Add(banner.id, banner);
 		loading.Add(banner);
 		return banner;
@@ -84,7 +96,7 @@ public class AndroidAdMobController : SA_Singleton<AndroidAdMobController>
 		if (!interstitialLoaded)
 			return;
 		interstitialLoaded = false;
-		Debug.Log("AdMob stand-in: interstitial");
+		Console.WriteLine("AdMob stand-in: interstitial shown");
 		if (OnInterstitialOpened != null) OnInterstitialOpened();
 		if (OnInterstitialClosed != null) OnInterstitialClosed();
 	}

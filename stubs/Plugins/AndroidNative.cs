@@ -1,6 +1,7 @@
 // Stands in for the "Android Native" plugin: SA_Singleton, the Play Games connection, achievements,
 // leaderboards and saved games (kept per player in files under the data folder), the share intent and
-// the native +1 button. Sign-in always succeeds as a stand-in player whose id is a setting.
+// the native +1 button. Sign-in always succeeds as a stand-in player whose id is a setting. What the device
+// would show outside the game (the Play Games screens, the share sheet) is one line on standard output.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -83,7 +84,7 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 
 	public void ShowAchievementsUI()
 	{
-		Debug.Log("Play Games stand-in: achievements unlocked: " + string.Join(", ", UnlockedAchievements()));
+		Console.WriteLine("Play Games stand-in: achievements unlocked: " + string.Join(", ", UnlockedAchievements()));
 	}
 
 	// A board keeps the player's best score.
@@ -101,7 +102,7 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 
 	public void ShowLeaderBoard(string leaderboardId)
 	{
-		Debug.Log("Play Games stand-in: leaderboard " + leaderboardId + ": best score " + GetScore(leaderboardId));
+		Console.WriteLine("Play Games stand-in: leaderboard " + leaderboardId + ": best score " + GetScore(leaderboardId));
 	}
 
 	private static string[] UnlockedAchievements()
@@ -141,7 +142,7 @@ public class GooglePlaySavedGamesManager : SA_Singleton<GooglePlaySavedGamesMana
 	{
 		string newest = new DirectoryInfo(GooglePlayConnection.PlayerFolder()).GetFiles("snapshot_*.json")
 			.OrderByDescending(f => f.LastWriteTimeUtc).Take(maxNumberOfSavedGames).Select(f => f.FullName).FirstOrDefault();
-		Debug.Log("Play Games stand-in: " + title + ": " + (newest ?? "no saved games"));
+		Console.WriteLine("Play Games stand-in: " + title + ": " + (newest ?? "no saved games"));
 		onPicked(newest != null ? File.ReadAllText(newest) : null);
 	}
 
@@ -155,7 +156,7 @@ public static class AndroidSocialGate
 {
 	public static void StartShareIntent(string caption, string message, Texture2D image, string packageNamePattern)
 	{
-		Debug.Log("Share stand-in: " + caption + ": " + message);
+		Console.WriteLine("Share stand-in: " + caption + ": " + message);
 	}
 }
 

@@ -1,5 +1,5 @@
 // Stands in for the Unity Ads 1.x SDK (namespace UnityEngine.Advertisements): no ad network here, so every
-// zone is ready once initialized and a shown video finishes at once.
+// zone is ready once initialized and a shown video (one line on standard output) finishes at once.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -28,7 +28,7 @@ namespace UnityEngine.Advertisements
 
 		public static void Show(string zoneId, ShowOptions options)
 		{
-			Debug.Log("Unity Ads stand-in: video in zone " + zoneId);
+			Console.WriteLine("Unity Ads stand-in: video in zone " + zoneId);
 			if (options != null && options.resultCallback != null)
 				options.resultCallback(isInitialized ? ShowResult.Finished : ShowResult.Failed);
 		}

@@ -68,13 +68,15 @@ namespace UnityEngine
 		internal void Apply(Transform root, float t)
 		{
 			if (keys.Count == 0 && moves.Count == 0) return;
-			foreach (AnimationKey k in Holding(keys, t)) root.Find(k.path)?.gameObject.SetActive(k.active);
+			foreach (AnimationKey k in Holding(keys, t)) Target(root, k)?.gameObject.SetActive(k.active);
 			foreach (AnimationKey k in Holding(moves, t))
 			{
-				Transform c = k.path.Length == 0 ? root : root.Find(k.path);
+				Transform c = Target(root, k);
 				if (c != null) c.localPosition = k.pos;
 			}
 		}
+
+		static Transform Target(Transform root, AnimationKey k) { return k.path.Length == 0 ? root : root.Find(k.path); }
 
 		static IEnumerable<AnimationKey> Holding(List<AnimationKey> list, float t)
 		{
