@@ -80,6 +80,27 @@ public class LevelTests
 		return (at, timer);
 	}
 
+	// Plays the level as a careful player: at each stop throws at the enemy weapons in flight, the standing ninjas and
+	// the unbroken breakables ahead, until the game is over.
+	static void PlayClean(GameManager game)
+	{
+		Play.Until(() =>
+		{
+			if (game.GameOverType != GameManager.GameOverTypes.None) return true;
+			if (!Camera.main.GetComponent<ShurikenInputController>().InputEnabled) return false;
+			float z = Camera.main.transform.position.z;
+			GameObject target = game.EnemyBombLaunched.Concat(game.EnemyShurikenLaunched).FirstOrDefault() ?? Host.Objects.FirstOrDefault(go => go.activeInHierarchy
+				&& (go.GetComponent<EnemyController>() != null && go.GetComponent<EnemyController>().State == EnemyController.Stopped
+					|| go.GetComponent<Breackable>() != null && !go.GetComponent<Breackable>().IsBroken() && go.transform.position.z - z < 7 && go.transform.position.z > z));
+			if (target != null)
+			{
+				GameHost.Throw(target.name);
+				Host.Run(0.3f);
+			}
+			return false;
+		}, 300, "the level played through");
+	}
+
 	static string Text(GameObject root, string path)
 	{
 		return root.transform.FindChild(path).GetComponent<UITextField>().text;
@@ -194,6 +215,19 @@ public class LevelTests
 		Assert.Contains("text lifesTxt: 2", GameHost.Show());
 		Play.Tap("BackBtn");
 		Play.UntilState(GameInterface.WorldsPage, 5);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void RedNinjasBombIsShotDownBeforeItHits()
+	{
+		GameManager game = Mission(0, 1);
+		Play.Until(() => game.EnemyBombLaunched.Count > 0, 60, "a bomb thrown at the player");
+		int lifes = Camera.main.GetComponent<Health>().Lifes;
+		Assert.True(GameHost.Throw(game.EnemyBombLaunched[0].name));
+		Play.Until(() => game.EnemyBombLaunched.Count == 0, 3, "the bomb gone");
+		Assert.Equal(1, game.EnemyWeaponsHitCount);
+		Assert.Equal(lifes, Camera.main.GetComponent<Health>().Lifes);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -396,26 +430,29 @@ public class LevelTests
 	[Fact]
 	public void CompletedLevelGivesStarsAndCoinsAndKeepsTheBestScore()
 	{
-		GameManager game = Mission(0, 1);
-		ThrowAt("Lantern_1/fx");
-		Play.Until(() => game.BreakableDone == 1, 2, "lantern broken");
-		ThrowAt("NINJA_BLUE_0");
-		Play.Until(() => game.GameOverType == GameManager.GameOverTypes.Finished, 60, "level completed");
-		Assert.Equal(2, game.LevelScore);
+		// The last Garden mission asks the most: 35 kills and 15 breakables.
+		GameManager game = Mission(0, 16);
+		PlayClean(game);
+		Assert.Equal(GameManager.GameOverTypes.Finished, game.GameOverType);
+		Assert.Equal((36, 15), (game.EnemyKilled, game.BreakableDone));
+		int best = game.LevelScore + game.GetStarScore(1) + game.GetStarScore(2) + game.GetStarScore(3);
 		Play.UntilState(GameInterface.RewardPage, 10);
 		Host.Run(1);
-		Assert.Equal(1, PlayerPrefs.GetInt(Pid + "w_0_m_1_stars"));
-		Assert.Equal(1, PlayerPrefs.GetInt(Pid + "cheathere"));
-		Assert.Equal(2 + 100, PlayerPrefs.GetInt(Pid + "w_0_m_1_bscore"));
-		Assert.Equal(0, PlayerPrefs.GetInt(Pid + "w_0_m_2_lock"));
+		Assert.Equal(3, PlayerPrefs.GetInt(Pid + "w_0_m_16_stars"));
+		Assert.Equal(game.BonusMoneyCollected, PlayerPrefs.GetInt(Pid + "cheathere"));
+		Assert.Equal(best, PlayerPrefs.GetInt(Pid + "w_0_m_16_bscore"));
+		Assert.Equal(0, PlayerPrefs.GetInt(Pid + "w_0_m_17_lock"));
 
-		// A second run without a kill scores less: the best is kept.
-		Play.Mission(0, 1);
-		Play.Until(() => game.GameOverType == GameManager.GameOverTypes.Finished, 60, "level completed again");
-		Play.UntilState(GameInterface.RewardPage, 10);
+		// A second run where nothing is thrown: the enemies' shurikens and bomb kill the player, the mission fails and a
+		// life is lost; the best score is kept.
+		Play.Mission(0, 16);
+		Play.Until(() => game.GameOverType != GameManager.GameOverTypes.None, 120, "the run ends");
+		Assert.Equal(GameManager.GameOverTypes.Energy, game.GameOverType);
+		Play.UntilState(GameInterface.NegRewardPage, 10);
 		Host.Run(1);
-		Assert.Equal(2 + 100, PlayerPrefs.GetInt(Pid + "w_0_m_1_bscore"));
-		Assert.Equal("102", ((RewardPageController)UnityEngine.Object.FindObjectOfType(typeof(RewardPageController))).bestScoreTextField.text);
+		Assert.Equal(2, PlayerPrefs.GetInt(Pid + "lifes"));
+		Assert.Contains("text lifesTxt: 2", GameHost.Show());
+		Assert.Equal(best, PlayerPrefs.GetInt(Pid + "w_0_m_16_bscore"));
 		Assert.Empty(Host.Errors);
 	}
 }
