@@ -170,8 +170,11 @@ public static class GameHost
 		string text = field != null ? field.text : mesh != null ? mesh.text : null;
 		if (!string.IsNullOrEmpty(text)) sb.AppendLine("  text " + t.name + ": " + text.Replace("\n", " "));
 		UIButton b = t.GetComponent<UIButton>();
-		Vector2 at = UiToPixels(t.position);
-		if (b != null) sb.AppendLine("  button " + t.name + (b.State == UIButton.StateType.Disabled ? " (disabled)" : "") + string.Format(CultureInfo.InvariantCulture, " at {0:0} {1:0}", at.x, at.y));
+		if (b != null)
+		{
+			Vector2 at = UiToPixels(t.position);
+			sb.AppendLine("  button " + t.name + (b.State == UIButton.StateType.Disabled ? " (disabled)" : "") + string.Format(CultureInfo.InvariantCulture, " at {0:0} {1:0}", at.x, at.y));
+		}
 		foreach (Transform c in t) List(c, sb, shown);
 	}
 
