@@ -12,9 +12,9 @@ public static class GameHost
 {
 	public const float FrameTime = 1 / 30f;
 
-	public static void Boot(string dataPath)
+	public static void Boot(string dataPath, int randomSeed = 1)
 	{
-		Host.Reset();
+		Host.Reset(randomSeed);
 		if (dataPath != null) Host.DataPath = dataPath;
 		Host.ContentPath = AppContext.BaseDirectory;
 		Host.SceneAlias = LevelFor;
@@ -125,14 +125,18 @@ public static class GameHost
 		foreach (GameObject go in Host.Objects)
 			if (go.activeInHierarchy && (go.name == name || Path(go).EndsWith("/" + name))) { target = go; break; }
 		if (target == null || Camera.main == null) return false;
-		Vector3 aim = target.transform.position;
-		Collider c = target.GetComponentInChildren<Collider>();
-		if (c is CapsuleCollider capsule) aim = c.transform.TransformPoint(capsule.center);
-		else if (c is BoxCollider box) aim = c.transform.TransformPoint(box.center);
-		else if (c is SphereCollider sphere) aim = c.transform.TransformPoint(sphere.center);
-		Vector3 s = Camera.main.WorldToScreenPoint(aim);
+		Vector3 s = Camera.main.WorldToScreenPoint(Aim(target));
 		Swipe(new Vector2(Screen.width * 0.5f, 40f), new Vector2(s.x, s.y));
 		return true;
+	}
+
+	static Vector3 Aim(GameObject target)
+	{
+		Collider c = target.GetComponentInChildren<Collider>();
+		if (c is CapsuleCollider capsule) return c.transform.TransformPoint(capsule.center);
+		if (c is BoxCollider box) return c.transform.TransformPoint(box.center);
+		if (c is SphereCollider sphere) return c.transform.TransformPoint(sphere.center);
+		return target.transform.position;
 	}
 
 	static string Path(GameObject go)
@@ -142,13 +146,20 @@ public static class GameHost
 		return p;
 	}
 
-	// The screen: the scene, the interface state, then each active text and button, front popup first.
+	// The screen: the scene, the interface state, the HUD's hearts and shields, each active text and button (front
+	// popup first), then what the player can throw at.
 	public static string Show()
 	{
 		StringBuilder sb = new StringBuilder();
 		sb.AppendLine("scene: " + Application.loadedLevelName);
 		GameObject ui = GameObject.FindGameObjectWithTag("interface");
 		if (ui != null) sb.AppendLine("state: " + StateName(ui.GetComponent<GameInterface>().State));
+		HudPageController hud = UnityEngine.Object.FindObjectOfType<HudPageController>();
+		string hearts = "";
+		if (hud != null)
+			foreach (GameObject h in hud.hearts)
+				if (h.activeInHierarchy) hearts += h.GetComponent<SpriteRenderer>().sprite.name == hud.heartOn.name ? " on" : " off";
+		if (hearts != "") sb.AppendLine("hearts:" + hearts + ", shields: " + hud.shields.FindAll(s => s.activeInHierarchy).Count);
 		GameObject front = UIManager.Instance == null ? null : UIManager.Instance.FrontPopup;
 		HashSet<GameObject> shown = new HashSet<GameObject>();
 		if (front != null)
@@ -159,7 +170,36 @@ public static class GameHost
 		if (PlusOneShowing) sb.AppendLine("  button " + PlusOneButton + " (native +1)");
 		foreach (GameObject go in new List<GameObject>(Host.Objects))
 			if (go.transform.parent == null) List(go.transform, sb, shown);
+		foreach (GameObject go in Host.Objects)
+		{
+			string what = go.activeInHierarchy ? Target(go) : null;
+			Vector3 s = what == null || Camera.main == null ? Vector3.zero : Camera.main.WorldToScreenPoint(Aim(go));
+			if (s.z > 0 && s.x >= 0 && s.y >= 0 && s.x <= Screen.width && s.y <= Screen.height) sb.AppendLine("  " + what + " " + go.name + Stance(go));
+		}
 		return sb.ToString();
+	}
+
+	// What a throw can hit: a living enemy or innocent, an unbroken breakable, an enemy shuriken or bomb in flight.
+	static string Target(GameObject go)
+	{
+		Entity e = go.GetComponent<Entity>();
+		Health h = go.GetComponent<Health>();
+		if (e != null && (h == null || !h.Dead)) return e.Innocent ? "innocent" : "enemy";
+		Breackable b = go.GetComponent<Breackable>();
+		if (b != null && !b.IsBroken()) return "breakable";
+		Shuriken s = go.GetComponent<Shuriken>();
+		if (s != null && s.IsEnemyShuriken && s.collider.enabled && !s.Hit) return "weapon";
+		if (go.GetComponent<Bomb>() != null && go.collider.enabled && go.layer == LayerMask.NameToLayer("enemyBomb")) return "weapon";
+		return null;
+	}
+
+	// An enemy or innocent stands in its controller's Stopped state; any other state is on its way.
+	static string Stance(GameObject go)
+	{
+		FSM_ fsm = go.GetComponent<Entity>() == null ? null : go.GetComponent<FSM_>();
+		if (fsm == null) return "";
+		FieldInfo stopped = fsm.GetType().GetField("Stopped", BindingFlags.Public | BindingFlags.Static);
+		return stopped != null && (int)stopped.GetValue(null) == fsm.State ? " (standing)" : " (on its way)";
 	}
 
 	static void List(Transform t, StringBuilder sb, HashSet<GameObject> shown)

@@ -145,16 +145,21 @@ public class LevelTests
 	public void ThrownShurikenKillsANinjaForScoreAndKillsInARowMultiplyItUntilAMiss()
 	{
 		GameManager game = Mission(0, 1);
+		Play.Until(() => GameHost.Show().Contains("enemy NINJA_BLUE_0 (standing)"), 20, "the ninja listed standing");
 		ThrowAt("NINJA_BLUE_0");
 		Play.Until(() => game.LevelScore == 2, 5, "blue ninja's score");
 		Assert.Equal(1, game.EnemyKilled);
 		Assert.Contains("text scoreValue: 2", GameHost.Show());
+		Assert.DoesNotContain("NINJA_BLUE_0", GameHost.Show());
 
 		// Wave 2's blue ninja (the same pooled one) at combo x2.
 		Play.Until(() => game.EnemyKilled == 1 && GameObject.Find("NINJA_BLUE_0") == null, 10, "first ninja gone");
 		ThrowAt("NINJA_BLUE_0", 40);
 		Play.Until(() => game.LevelScore == 2 + 2 * 2, 5, "second ninja's score at x2");
 		Assert.Contains("text comboValue: COMBO: x2", GameHost.Show());
+		// The first stop's lantern, left unbroken behind the camera, is no longer listed.
+		Assert.Contains("breakable Lantern_2", GameHost.Show());
+		Assert.DoesNotContain("Lantern_1", GameHost.Show());
 
 		// A stroke that starts outside the bottom throw area throws nothing.
 		GameHost.Swipe(new Vector2(480, 400), new Vector2(480, 630));
@@ -184,14 +189,16 @@ public class LevelTests
 	{
 		GameManager game = Mission(0, 1);
 		Health player = Camera.main.GetComponent<Health>();
+		Play.Until(() => GameHost.Show().Contains("innocent GEISHA_0 (standing)"), 20, "the geisha listed standing");
 		ThrowAt("GEISHA_0");
 		Play.Until(() => player.Lifes == 2, 2, "a life lost");
+		Assert.Contains("hearts: on on off, shields: 0", GameHost.Show());
 		Play.Until(() => game.InnocentsHitsCount == 1, 5, "innocent counted");
 		Assert.NotNull(GameObject.Find("InnocentHitFlyer(Clone)"));
 		Assert.Equal(0, game.LevelScore);
 
 		ThrowAt("vase_1/fx");
-		Play.Until(() => player.Lifes == 3, 3, "life restored");
+		Play.Until(() => GameHost.Show().Contains("hearts: on on on"), 3, "the heart back on");
 		Assert.Empty(Host.Errors);
 	}
 
@@ -224,6 +231,7 @@ public class LevelTests
 		GameManager game = Mission(0, 1);
 		Play.Until(() => game.EnemyBombLaunched.Count > 0, 60, "a bomb thrown at the player");
 		int lifes = Camera.main.GetComponent<Health>().Lifes;
+		Assert.Contains("weapon " + game.EnemyBombLaunched[0].name, GameHost.Show());
 		Assert.True(GameHost.Throw(game.EnemyBombLaunched[0].name));
 		Play.Until(() => game.EnemyBombLaunched.Count == 0, 3, "the bomb gone");
 		Assert.Equal(1, game.EnemyWeaponsHitCount);
@@ -245,6 +253,7 @@ public class LevelTests
 
 		Play.Until(() => player.Shields == 2, 3, "a shield taken");
 		Assert.Equal(3, player.Lifes);
+		Assert.Contains("hearts: on on on, shields: 2", GameHost.Show());
 		Play.Until(() => player.Shields == 0, 6, "shields over");
 		Assert.Contains("button btn (disabled)", GameHost.Show());
 		Assert.Empty(Host.Errors);

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -26,5 +28,19 @@ public class StartTests
 		Assert.Equal("Level_1_1", Application.loadedLevelName);
 		Assert.Contains("button pauseBtn", GameHost.Show());
 		Assert.Empty(Host.Errors);
+	}
+
+	// The start seeds the engine's random from the clock (the tests' boots keep a fixed seed).
+	[Fact]
+	public void EachStartDrawsItsOwnRandomSequence()
+	{
+		int[] draws = new int[2];
+		for (int i = 0; i < 2; i++)
+		{
+			Console.SetIn(new StringReader("quit\n"));
+			Program.Main(new[] { "--data", Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid()) });
+			draws[i] = UnityEngine.Random.Range(0, int.MaxValue);
+		}
+		Assert.NotEqual(draws[0], draws[1]);
 	}
 }

@@ -25,7 +25,8 @@ namespace UnityEngine
 		public static bool Verbose;
 		public static readonly List<string> Errors = new List<string>();
 
-		public static void Reset()
+		// randomSeed seeds Random: fixed for repeatable runs, the clock for a player's start.
+		public static void Reset(int randomSeed = 1)
 		{
 			Engine.Clear();
 			Physics.Reset();
@@ -33,7 +34,7 @@ namespace UnityEngine
 			Input.Reset();
 			Resources.cache.Clear();
 			PlayerPrefs.Unload();
-			Random.Seed(1);
+			Random.Seed(randomSeed);
 			Errors.Clear();
 			QuitRequested = false;
 			Application.loadedLevelName = "";
