@@ -172,8 +172,9 @@ public static class GameHost
 			if (go.transform.parent == null) List(go.transform, sb, shown);
 		foreach (GameObject go in Host.Objects)
 		{
-			string what = go.activeInHierarchy ? Target(go) : null;
-			Vector3 s = what == null || Camera.main == null ? Vector3.zero : Camera.main.WorldToScreenPoint(Aim(go));
+			string what = go.activeInHierarchy && Camera.main != null ? Target(go) : null;
+			if (what == null) continue;
+			Vector3 s = Camera.main.WorldToScreenPoint(Aim(go));
 			if (s.z > 0 && s.x >= 0 && s.y >= 0 && s.x <= Screen.width && s.y <= Screen.height) sb.AppendLine("  " + what + " " + go.name + Stance(go));
 		}
 		return sb.ToString();
