@@ -402,6 +402,7 @@ public class AdsManager : MonoBehaviour
         AndroidAdMobController.Instance.OnInterstitialLoaded += OnInterstisialsLoaded;
         AndroidAdMobController.Instance.OnInterstitialOpened += OnInterstisialsOpen;
         AndroidAdMobController.Instance.OnInterstitialClosed += OnInterstisialsClose;
+        AndroidAdMobController.Instance.OnInterstitialFailedLoading += OnInterstisialsFailedLoading;
 
         LoadInterstitialAd();
         // Preloaded hidden and with no OnLoadedAction, so loading them stamps no timers.
@@ -526,6 +527,12 @@ public class AdsManager : MonoBehaviour
     private void OnInterstisialsClose()
     {
         LoadInterstitialAd();
+    }
+
+    // A failed load clears the flag, so a later ShowIntersitials requests a new one.
+    private void OnInterstisialsFailedLoading()
+    {
+        IsInterstisialsAdLoading = false;
     }
 
     private void OnInAppRequest(string e)

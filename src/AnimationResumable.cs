@@ -15,8 +15,8 @@ public class AnimationResumable : MonoBehaviour {
 		timeBeforDisable = -1.0f;
 		
 		if(anim != null && anim.isPlaying) {
-			animName = anim.animation.clip.name;
-			// Stores the time of the default clip.
+			foreach(AnimationState state in anim) if(anim.IsPlaying(state.name)) animName = state.name;
+			// Stores the time of the clip that is playing.
 			timeBeforDisable = anim[ animName ].time;
 		}
 	}

@@ -103,14 +103,14 @@ public class AnimationUnpausable : MonoBehaviour {
 				
 				// Fires events whose time falls after prevFrame and up to the current time. An
 				// event at exactly 0 never fires.
-				if(e.time > prevFrame && e.time <= anim[animName].time) {
+				if(e.time > prevFrame && e.time <= t * animLength) {
 					(anim.gameObject).SendMessage(e.functionName, e.parameters);
 				
 					anim[animName].time = e.time;
 				}
 			}
 			
-			prevFrame = anim[animName].time;
+			prevFrame = t * animLength;
 		}
 		
 	

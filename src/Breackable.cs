@@ -26,6 +26,7 @@ public class Breackable : MonoBehaviour {
 	void OnRestart() {
 		renderer.enabled = true;
 		broken.renderer.enabled = false;
+		collider.enabled = true;
 	}
 	
 	/// <summary>

@@ -87,9 +87,9 @@ public class CombinerByMaterial : MonoBehaviour {
                 mf.mesh.CombineMeshes(combine);
 
                 go.transform.gameObject.SetActive(true);
-                // Copies the first mesh's full material list, which can include materials besides
-                // the group key.
-                mr.materials = pair.Value[0].gameObject.GetComponent<MeshRenderer>().materials;
+                // The merged mesh has one submesh, drawn with the group's material taken from the
+                // first mesh.
+                mr.material = System.Array.Find(pair.Value[0].gameObject.GetComponent<MeshRenderer>().materials, m => m != null && m.name == pair.Key);
                 mr.castShadows = true;
                 mr.receiveShadows = true;
             }

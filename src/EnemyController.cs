@@ -942,10 +942,11 @@ public class EnemyController : FSM_ {
 				Destroy(psAux.gameObject, 4.0f);
 			}
 			
-			// Unlike StoppedExec, prevWayPoint is not updated here, so a following Moving or Jump
-			// uses the older previous waypoint.
+			// As in StoppedExec, the waypoint teleported to becomes the previous one, so a following
+			// Moving or Jump starts from it.
 			if(currenWayPoint < wayPointList.Count - 1) {
 				EnemyWayPointDescr wayPointData = wayPointList[currenWayPoint].GetComponent<EnemyWayPointDescr>();
+				prevWayPoint = currenWayPoint;
 				currenWayPoint++;
 
 				int state = Moving;
@@ -1046,7 +1047,7 @@ public class EnemyController : FSM_ {
 				EnemyWayPointDescr wayPointData = wayPointList[currenWayPoint].GetComponent<EnemyWayPointDescr>();
 				// On the last waypoint a non-negative waypointLoopId restarts the route from that
 				// index; otherwise the enemy unspawns.
-				if(wayPointData.waypointLoopId >= 0) {
+				if(wayPointData != null && wayPointData.waypointLoopId >= 0) {
 					prevWayPoint = currenWayPoint;
 					currenWayPoint = wayPointData.waypointLoopId;
 

@@ -424,9 +424,10 @@ public class EntityManager : MonoBehaviour
 		EntityWave entityWave = new EntityWave(this, gameManager, entityWavePlaceHolder, entitySpawnData, waveId);
 		List<EntityWave> entityWavesList;
 
-		// When the id already exists the new wave is not added to the list.
+		// When the id already exists the new wave is appended to its list.
 		if (entityWaves.TryGetValue(waveId, out entityWavesList)) 
 		{	
+			entityWavesList.Add(entityWave);
 			entityWaves[waveId] = entityWavesList;
 		} else { 
 			entityWavesList = new List<EntityWave>();

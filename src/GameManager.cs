@@ -179,7 +179,7 @@ public class GameManager : MonoBehaviour {
 
 	public void UnityAdsRewardedDailyVideoResult(bool success) {
 		if (success) {
-			PlayerData.DailyVideoRewardTime = DateTime.Now.ToString();
+			PlayerData.DailyVideoRewardTime = DateTime.Now.ToString("o");
 			PlayerData.Save(LoginManager.Instance.PlayerId);
 
 			gameInterface.ShowDailyRewardPrizePopup();	

@@ -74,7 +74,7 @@ public class KunaiLauncher : MonoBehaviour
 		}
 		else 
 		{
-			if(this.kunaiGo != null)				
+			if(this.kunaiGo != null && recharging == false)				
 				this.kunaiGo.transform.localPosition	= Vector3.Lerp(this.kunaiGo.transform.localPosition, this.launchPosTo, TimeManager.GetDeltaTime * 8.0f);
 		}		
 	}

@@ -281,7 +281,7 @@ public class LevelBonusWindowsManager: MonoBehaviour {
 			
 		EntityManager.EntityCategory[] entityCatDoorArray		= new EntityManager.EntityCategory[howManyDoors];
 		
-		for(int i=entityDoors-1; i<howManyDoors; i++) {					
+		for(int i=0; i<howManyDoors; i++) {					
 			entityCatDoorArray[i]	= entityCategories[UnityEngine.Random.Range(0, entityCategories.Count)];
 		}		
 		if(howManyDoors-entityDoors > 1 && entityCategories.Count>1) {

@@ -132,7 +132,7 @@ public class LevelBossSamuraiManager : MonoBehaviour
     public void PlayerNextStep()
     {
         // The index resets before it is used, so it stays within the array bounds.
-        if (camStepsLoopId == camStepsLoopIdxs.Length - 1) camStepsLoopId = 0;
+        if (camStepsLoopId == camStepsLoopIdxs.Length) camStepsLoopId = 0;
         cameraStepMovementController.CurrentStep = camStepsLoopIdxs[camStepsLoopId];
         cameraStepMovementController.GoToNextStep();
         camStepsLoopId++;

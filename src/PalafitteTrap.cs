@@ -18,11 +18,13 @@ public class PalafitteTrap:MonoBehaviour {
 	private Animation trapShieldAnim;
 	private bool trapEnabled;
 	private int supportCount;
+	private int supportsLeft;
 
 	public void SetupTrap(int _supportCount) {
 		anim.Stop("Boss1Trap1_Breaking_EDIT");
 		anim.Play("Boss1Trap1_Stay_EDIT");
 		supportCount = _supportCount;
+		supportsLeft = _supportCount;
 		// Always walks five supports, so supportList needs at least five entries. The first
 		// _supportCount of them start active and the rest start inactive.
 		for (int i=0; i<5; i++) {
@@ -65,10 +67,10 @@ public class PalafitteTrap:MonoBehaviour {
 	}
 	
 	public void OnSupportBroken(GameObject supportGo) {
-		// Each broken support lowers the count. The last one starts the breaking animation and the
-		// others only cross-fade to the damaged pose.
-		supportCount--;
-		if (supportCount==0) {
+		// Each broken support lowers the count of those left. The last one starts the breaking
+		// animation and the others only cross-fade to the damaged pose.
+		supportsLeft--;
+		if (supportsLeft==0) {
 			StartTrap();
 		} else {
 			anim.CrossFade("Boss1Trap1_Damaged_EDIT", 0.5f);
@@ -76,7 +78,7 @@ public class PalafitteTrap:MonoBehaviour {
 	}
 
 	public void OnBossStep() {
-		if (trapEnabled == false) {
+		if (trapEnabled == false && trapShieldAnim != null) {
 			// The shield shakes on boss steps only while the trap is not enabled.
 			trapShieldAnim["BossTrapShieldTremble_EDIT"].speed = 1;
 			trapShieldAnim.Play("BossTrapShieldTremble_EDIT");

@@ -203,7 +203,7 @@ public class PlayerData
 		NoAds = (PlayerPrefs.GetInt(playerId + "noads", 0) == 1);
 		bonusMoneyCounter = PlayerPrefs.GetInt(playerId + "bmc", 0);
 		lifeRechargeTime = PlayerPrefs.GetFloat(playerId + "lrt", -1);
-		lastPlayTime = PlayerPrefs.GetString(playerId + "lpt", DateTime.Now.ToString());
+		lastPlayTime = PlayerPrefs.GetString(playerId + "lpt", DateTime.Now.ToString("o"));
 		
 		BoughtCoinPack = (PlayerPrefs.GetInt(playerId + "bCoin", 0) == 1);
 		TutorialSwipeShown = (PlayerPrefs.GetInt(playerId + "tut_swipe", 0) == 1);
@@ -294,7 +294,7 @@ public class PlayerData
 		PlayerPrefs.SetInt(playerId + "noads", NoAds? 1:0);
 		PlayerPrefs.SetInt(playerId + "bmc", bonusMoneyCounter);
 		PlayerPrefs.SetFloat(playerId + "lrt", lifeRechargeTime);
-		lastPlayTime = DateTime.Now.ToString();
+		lastPlayTime = DateTime.Now.ToString("o");
 		PlayerPrefs.SetString(playerId + "lpt", lastPlayTime);
 		
 		PlayerPrefs.SetInt(playerId + "bCoin", BoughtCoinPack? 1:0);
@@ -339,7 +339,7 @@ public class PlayerData
 				PlayerPrefs.SetInt(playerId + "w_" + i + "_m_" + j + "_unlockshown", missionGO.unlockedShown ? 1 : 0);
 				PlayerPrefs.SetInt(playerId + "w_" + i + "_m_" + j + "_bscore", missionGO.bestscore);
 				PlayerPrefs.SetInt(playerId + "w_" + i + "_m_" + j + "_bcombo", missionGO.bestcombo);
-				PlayerPrefs.SetString(playerId + "w_" + i + "_m_" + j + "_llDate", missionGO.lastPlayDateTime.ToString());
+				PlayerPrefs.SetString(playerId + "w_" + i + "_m_" + j + "_llDate", missionGO.lastPlayDateTime.ToString("o"));
 			}
 		}
 	}
@@ -477,7 +477,7 @@ public class PlayerData
 		gameProgress.Add("c_sp", coins_spent.ToString());
 		gameProgress.Add("noads", (NoAds? "1" : "0"));
 		gameProgress.Add("bmc", bonusMoneyCounter.ToString());
-		gameProgress.Add("lrt", lifeRechargeTime.ToString());
+		gameProgress.Add("lrt", lifeRechargeTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		gameProgress.Add("lpt", lastPlayTime);
 		gameProgress.Add("bCoin", (BoughtCoinPack? "1" : "0"));
 		gameProgress.Add("tut_swipe", (TutorialSwipeShown? "1" : "0"));
@@ -513,7 +513,7 @@ public class PlayerData
 				gameProgress.Add("w_" + i + "_m_" + j + "_pass", (missionGO.passed? "1" : "0"));
 				gameProgress.Add("w_" + i + "_m_" + j + "_lock", (missionGO.locked? "1" : "0"));
 				gameProgress.Add("w_" + i + "_m_" + j + "_unlockshown", (missionGO.unlockedShown ? "1" : "0"));
-				gameProgress.Add("w_" + i + "_m_" + j + "_llDate", missionGO.lastPlayDateTime.ToString());
+				gameProgress.Add("w_" + i + "_m_" + j + "_llDate", missionGO.lastPlayDateTime.ToString("o"));
 				gameProgress.Add("w_" + i + "_m_" + j + "_bscore", missionGO.bestscore.ToString());
 				gameProgress.Add("w_" + i + "_m_" + j + "_bcombo", missionGO.bestcombo.ToString());
 			}
@@ -577,7 +577,7 @@ public class PlayerData
 		}
 		if (gameProgress.ContainsKey("lrt"))
 		{
-			lifeRechargeTime = float.Parse(gameProgress["lrt"]);
+			lifeRechargeTime = float.Parse(gameProgress["lrt"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		if (gameProgress.ContainsKey("lpt"))
 		{
@@ -862,7 +862,7 @@ public class PlayerData
 			long deltaSeconds = ComputeDeltaSecondsFromLastSession(lpt);
 
 			int lifesC = lifesP;
-			float secondsUntilRecharge = float.Parse(gameProgress["lrt"]);
+			float secondsUntilRecharge = float.Parse(gameProgress["lrt"], System.Globalization.CultureInfo.InvariantCulture);
 			PlayerData.ComputeLifeRecharge(deltaSeconds, true, ref lifesC, ref secondsUntilRecharge);		
 			lifes = lifesC;
 		}

@@ -50,6 +50,11 @@ public class PopupRestartConfirm : MonoBehaviour
     {         
 		AudioManager.Instance.PlaySoundDuringPause("Click");
         this.gameInterface.RemoveRestartConfirmPopup();
+
+        if (pausing)
+        {
+            TimeManager.Instance.TimeSource.Resume();
+        }
     }
 
     public void PlayEnterAnim()

@@ -194,13 +194,13 @@ public class SamuraiBossController : FSM_ {
 
 	public void GoToNextStep()
 	{
-		if(stepId == stepsLoopIdxs.Length - 1)
+		if(stepId == stepsLoopIdxs.Length)
 		{
 			stepId = 0;
 		}
 		
 		// Looks up the waypoint index for this step, then advances the step. stepId wraps to 0
-		// once it reaches the last slot.
+		// once every slot has been used.
 		currenWayPoint = stepsLoopIdxs[stepId];
 		stepId++;	
 		

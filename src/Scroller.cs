@@ -272,6 +272,8 @@ public class Scroller : MonoBehaviour {
 
         if ( !isSwiping )
         { 
+            // A touch lifted before the swipe started leaves no hold time behind.
+            if (Input.touchCount == 0) startSwipeTime = -1f;
             for (int i = 0, count = Input.touchCount; i < count; i++)
             {
                 var t = Input.GetTouch(i);

@@ -125,21 +125,21 @@ public class ShurikenInputController : MonoBehaviour {
 
 	// Input handling
 	protected void StartDragging(Vector2 point, int fingerId) {
-		// The stored start point is the raw touch position with bottom-left origin, while later
-		// points arrive flipped to top-left origin.
+		// The stored start point is the raw touch position with bottom-left origin, while the last
+		// point is kept flipped to top-left origin, as later points arrive.
 		string fingerIdStr = "f_" + fingerId;
 
 		FingerData finger;
 		if(fingers.TryGetValue(fingerIdStr, out finger)){
 			finger.dragStartPoint = point;
-			finger.dragLastPoint = point;
+			finger.dragLastPoint = new Vector2(point.x, Screen.height - point.y);
 			finger.dragLowVel = -1;
 			finger.dragHighVel = -1;
 		}
 		else {
 			finger = new FingerData();
 			finger.dragStartPoint = point;
-			finger.dragLastPoint = point;
+			finger.dragLastPoint = new Vector2(point.x, Screen.height - point.y);
 			finger.dragLowVel = -1;
 			finger.dragHighVel = -1;
 			// Store the finger

@@ -331,10 +331,10 @@ public class WorldConfiguration : MonoBehaviour {
 		 			|| mission.missionType == WorldConfiguration.Mission.MissionType.BONUS_WINDOWS)
 				{
 					// The fixed past date is also written to PlayerPrefs under
-					// "w_{i}_m_{j}_llDate". DateTime.ToString uses the current culture's format,
-					// so reading it back needs the same culture.
+					// "w_{i}_m_{j}_llDate", in the round-trip format that reads back in any
+					// culture.
 					mission.lastPlayDateTime = new System.DateTime(2014, 5, 5, 18, 53, 0); // задняя дата
-					PlayerPrefs.SetString("w_" + i + "_m_" + j + "_llDate", mission.lastPlayDateTime.ToString());
+					PlayerPrefs.SetString("w_" + i + "_m_" + j + "_llDate", mission.lastPlayDateTime.ToString("o"));
 				}
 			}
 		}

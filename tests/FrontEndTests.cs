@@ -206,6 +206,17 @@ public class FrontEndTests
 		Host.Run(2f);
 		Assert.Contains("text titleTxt: Garden", GameHost.Show());
 		Assert.NotNull(GameHost.FindButton("tapToEnterBtn"));
+
+		// A tap on the worlds beside the door leaves no hold behind: a touch a while later is not a swipe until it is
+		// held or moved.
+		Scroller scroller = ((WorldsPageController)UnityEngine.Object.FindObjectOfType(typeof(WorldsPageController))).worldScroller;
+		GameHost.TapAt(new Vector3(-3.8f, -0.8f, 0));
+		Host.Run(2f);
+		Host.Touch(0, TouchPhase.Began, new Vector2(100, 240));
+		Host.Step(GameHost.FrameTime);
+		Assert.False(scroller.IsSwiping());
+		Host.Touch(0, TouchPhase.Ended, new Vector2(100, 240));
+		Host.Step(GameHost.FrameTime);
 		Assert.Empty(Host.Errors);
 	}
 

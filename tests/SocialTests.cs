@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -46,25 +47,38 @@ public class SocialTests
 		Assert.True(GooglePlayManager.instance.IsAchievementUnlocked("achievement_maneki_neko_10"));
 	}
 
+	// The cloud copy is saved on a device with German dates and read on one with American dates.
 	[Fact]
 	public void CloudSnapshotThatDiffersReachesTheChoicePopup()
 	{
-		string dataPath = Play.Boot();
-		Play.Until(() => GameManager.GameStarted, 100, "game started");
-		// The cloud copy gets 100 coins; the local progress then spends them.
-		PlayerData.CoinsEarn += 100;
-		PlayerData.Coins += 100;
-		GoogleSavedGameManager.instance.SaveGame();
-		PlayerData.CoinsSpent += 100;
-		PlayerData.Coins -= 100;
-		PlayerData.Save(LoginManager.instance.PlayerId);
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			string dataPath = Play.Boot();
+			Play.Until(() => GameManager.GameStarted, 100, "game started");
+			// The cloud copy gets 100 coins; the local progress then spends them.
+			PlayerData.CoinsEarn += 100;
+			PlayerData.Coins += 100;
+			PlayerData.Save(LoginManager.instance.PlayerId);
+			GoogleSavedGameManager.instance.SaveGame();
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			PlayerData.CoinsSpent += 100;
+			PlayerData.Coins -= 100;
+			PlayerData.Save(LoginManager.instance.PlayerId);
 
-		StartGame(dataPath);
+			StartGame(dataPath);
 
-		PopupGoogleSavedGames popup = (PopupGoogleSavedGames)UnityEngine.Object.FindObjectOfType(typeof(PopupGoogleSavedGames));
-		Assert.NotNull(popup);
-		Assert.True(popup.gameObject.activeSelf);
-		Assert.Equal((PlayerData.Coins + 100).ToString(), popup.cloudGame["co"]);
+			PopupGoogleSavedGames popup = (PopupGoogleSavedGames)UnityEngine.Object.FindObjectOfType(typeof(PopupGoogleSavedGames));
+			Assert.NotNull(popup);
+			Assert.True(popup.gameObject.activeSelf);
+			Assert.Equal((PlayerData.Coins + 100).ToString(), popup.cloudGame["co"]);
+			Assert.Empty(Host.Errors);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

@@ -57,6 +57,7 @@ public class AndroidAdMobController : SA_Singleton<AndroidAdMobController>
 	public event Action OnInterstitialLoaded;
 	public event Action OnInterstitialOpened;
 	public event Action OnInterstitialClosed;
+	public event Action OnInterstitialFailedLoading; // loads here never fail, so this is never raised
 
 	private readonly Dictionary<int, GoogleMobileAdBanner> banners = new Dictionary<int, GoogleMobileAdBanner>();
 	private readonly List<GoogleMobileAdBanner> loading = new List<GoogleMobileAdBanner>();

@@ -96,11 +96,12 @@ namespace UnityEngine
 
 		internal AnimationState(AnimationClip clip) { this.clip = clip; }
 
+		public string name { get { return clip.name; } }
 		public float length { get { return clip.length; } }
 		public float normalizedTime { get { return time / clip.length; } set { time = value * clip.length; } }
 	}
 
-	public class Animation : Behaviour
+	public class Animation : Behaviour, System.Collections.IEnumerable
 	{
 		public AnimationClip clip;
 		public bool playAutomatically = true;
@@ -141,6 +142,8 @@ namespace UnityEngine
 				return s;
 			}
 		}
+
+		public System.Collections.IEnumerator GetEnumerator() { return States.Values.GetEnumerator(); }
 
 		public AnimationClip GetClip(string name)
 		{
