@@ -87,6 +87,7 @@ public class Entity : MonoBehaviour
     {
         isActive = true;
         seeker = null;
+        teleporting = false;
         spawnTime = TimeManager.GetTime;
     }
 

@@ -189,6 +189,7 @@ public class PlayerData
 				PlayerPrefs.DeleteKey(playerId + "w_" + i + "_m_" + j + "_unlockshown");
 				PlayerPrefs.DeleteKey(playerId + "w_" + i + "_m_" + j + "_llDate");
 				PlayerPrefs.DeleteKey(playerId + "w_" + i + "_m_" + j + "_bscore");
+				PlayerPrefs.DeleteKey(playerId + "w_" + i + "_m_" + j + "_bcombo");
 			}
 		}
 	}

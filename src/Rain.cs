@@ -33,5 +33,6 @@ public class Rain : MonoBehaviour {
 	
 	void OnLoadNewLevel() {
 		Destroy(rainGo);
+		gameCamera = null;
 	}
 }

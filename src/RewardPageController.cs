@@ -693,7 +693,7 @@ public class RewardPageController : MonoBehaviour
 		
 		FillNavBar ();
 
-		UpdatePlayerScore (false);
+		UpdatePlayerScore (true);
 	}
 	
 	private void OnLifeRechargedByTime()
@@ -731,9 +731,9 @@ public class RewardPageController : MonoBehaviour
 	{
 		enemiesKilledTextField.gameObject.SetActive(true);
 
-		// The star-win effect plays on the enemies icon only when the 3-star quota was met, and
+		// The star-win effect plays on the enemies icon only when the enemies quota was met, and
 		// the animation pauses 0.4 s for it.
-		if (levelStars >= 3)
+		if (WorldConfiguration.CurrentMission.enemiesCount <= gameManager.EnemyKilled)
 		{
 			GameObject fx = (GameObject)Instantiate(starWonFxPrefab, enemiesIco.transform.position, Quaternion.AngleAxis(-90, Vector3.right));
 			fx.transform.parent = enemiesIco.transform;
@@ -743,7 +743,7 @@ public class RewardPageController : MonoBehaviour
 			AudioManager.Instance.PlaySound("Combox2");
 		}
 
-		if (levelStars >= 3)
+		if (WorldConfiguration.CurrentMission.enemiesCount <= gameManager.EnemyKilled)
 		{
 			animation["RewardEnterAnim"].speed = 0.0f;
 			restoreRewardAnimSpeedTimer = TimeManager.GetTime + 0.4f;
@@ -754,8 +754,8 @@ public class RewardPageController : MonoBehaviour
 	{
 		objectsBrokenTextField.gameObject.SetActive(true);
 
-		// Breakables mark the second star, so the effect needs at least 2 stars.
-		if (levelStars >= 2)
+		// The effect needs the breakables quota met.
+		if (WorldConfiguration.CurrentMission.breakablesCount <= gameManager.BreakableDone)
 		{
 			GameObject fx = (GameObject)Instantiate(starWonFxPrefab, breackablesIco.transform.position, Quaternion.AngleAxis(-90, Vector3.right));
 			fx.transform.parent = breackablesIco.transform;
@@ -765,7 +765,7 @@ public class RewardPageController : MonoBehaviour
 			AudioManager.Instance.PlaySound("Combox2");
 		}
 
-		if (levelStars >= 2)
+		if (WorldConfiguration.CurrentMission.breakablesCount <= gameManager.BreakableDone)
 		{
 			animation["RewardEnterAnim"].speed = 0.0f;
 			restoreRewardAnimSpeedTimer = TimeManager.GetTime + 0.4f;

@@ -544,9 +544,8 @@ public class ShopPageController : MonoBehaviour
 		
 		if(Application.platform == RuntimePlatform.Android) {
 			// On Android the Escape key works as exit, but only while no popup or tutorial is in
-			// front. GetKey is true on every frame the key is held, so exit can run more than
-			// once.
-			if(UIManager.Instance.FrontPopup == null && !interfaces.IsTutorialActive() && Input.GetKey(KeyCode.Escape)) {
+			// front. GetKeyDown is true only on the frame the key goes down, so exit runs once.
+			if(UIManager.Instance.FrontPopup == null && !interfaces.IsTutorialActive() && Input.GetKeyDown(KeyCode.Escape)) {
 				OnExitRelease(pageType == PageType.INVENTORY ? transform.FindChild("InventoryHolder/ExitBtn").gameObject.GetComponent<UIButton>() : transform.FindChild("ShopHolder/ExitBtn").gameObject.GetComponent<UIButton>());
 			}
 		}

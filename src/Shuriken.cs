@@ -652,7 +652,9 @@ public class Shuriken : MonoBehaviour {
 		
 		if (trailRenderer != null)
 		{
-			trailRendererRef = Instantiate(trailRenderer, new Vector3(), Quaternion.identity) as GameObject;
+			// The trail made in Awake serves the first launch.
+			if (trailRendererRef == null)
+				trailRendererRef = Instantiate(trailRenderer, new Vector3(), Quaternion.identity) as GameObject;
 			trailRendererRef.GetComponent<ShurikenTrailRendererController>().Shuriken = gameObject;
 			trailRendererRef.GetComponent<ShurikenTrailRendererController>().OnLaunch();
 		}

@@ -159,7 +159,7 @@ public class WorldsPageController : MonoBehaviour {
 		// Back key is honoured only on Android, and only when no popup or tutorial is in front.
 		if ((Application.platform == RuntimePlatform.Android) && (UIManager.Instance.FrontPopup == null) && !interfaces.IsTutorialActive())
 		{
-			if (Input.GetKey(KeyCode.Escape))
+			if (Input.GetKeyDown(KeyCode.Escape))
 			{
 				OnBackRelease(transform.FindChild("backBtn").gameObject.GetComponent<UIButton>());
 			}

@@ -53,12 +53,12 @@ public class uiWorld : MonoBehaviour
 	public void ShowMissionUnlocked() {
 		List<WorldConfiguration.Mission> missions = WorldConfiguration.worlds[worldId].missions;
 		WorldConfiguration.Mission mission;
-		int count = missions.Count;
+		int count = Mathf.Min(missions.Count, icoMissions.Count);
 		for (int i = 0; i < count; i++) {
 			mission = missions[i];
 			if (!mission.unlockedShown && !mission.locked) {
-				// The icon index matches the mission index only while the world has no more
-				// missions than there are placeholders.
+				// The icon index matches the mission index; missions beyond the placeholders have
+				// no icon.
 				icoMissions[i].ShowMissionUnlocked();
 				break;
 			}
