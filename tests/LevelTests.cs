@@ -163,10 +163,7 @@ public class LevelTests
 
 		// A stroke that starts outside the bottom throw area throws nothing, nor does a touch in it that ends without moving.
 		GameHost.Swipe(new Vector2(480, 400), new Vector2(480, 630));
-		Host.Touch(0, TouchPhase.Began, new Vector2(480, 40));
-		Host.Step(1 / 60f);
-		Host.Touch(0, TouchPhase.Ended, new Vector2(480, 40));
-		Host.Run(0.5f);
+		GameHost.TapAt(new Vector3(0, -2.8f, 0));
 		Assert.Equal(2, game.ShurikenLaunchedCount);
 
 		// A shuriken into the sky breaks the combo.
