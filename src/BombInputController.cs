@@ -221,7 +221,7 @@ public class BombInputController : MonoBehaviour {
 		fingers = new Dictionary<string, FingerData>();
 
 		// bombard can't collide with trigger, bombs
-		layerMask = ~(int)(1 << LayerMask.NameToLayer("trigger") | 
+		layerMask = ~(1 << LayerMask.NameToLayer("trigger") | 
 						1 << LayerMask.NameToLayer("bomb") |
 						1 << LayerMask.NameToLayer("player"));
 	}

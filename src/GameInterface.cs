@@ -133,7 +133,7 @@ public class GameInterface : FSM_
     
     public void SetupUI()
     {
-        screenCenterP = new Vector2((float)Screen.width * 0.5f, (float)Screen.height * 0.5f);
+        screenCenterP = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
 		
 		screenScaleX = Screen.width / 960.0f;
     	screenScaleY = Screen.height / 640.0f;
@@ -2111,7 +2111,7 @@ public class GameInterface : FSM_
 		{
 			// Normal missions, boss bonus missions and the other bonus missions each use a
 			// different reward page prefab.
-			string resource = (int)WorldConfiguration.CurrentMission.missionType == (int)WorldConfiguration.Mission.MissionType.DEFAULT ?
+			string resource = WorldConfiguration.CurrentMission.missionType == WorldConfiguration.Mission.MissionType.DEFAULT ?
 				"RewardPage" :
 				WorldConfiguration.CurrentMission.missionType == WorldConfiguration.Mission.MissionType.BONUS_BOSS ?
 					"RewardBossPage" :

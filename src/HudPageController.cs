@@ -222,7 +222,7 @@ public class HudPageController : MonoBehaviour
 		playerHealth = mainCamera.GetComponent<Health>();
 		shurikenInputController=mainCamera.GetComponent<ShurikenInputController>();
 		shurikenLauncher=mainCamera.GetComponent<ShurikenLauncher>();
-		comboManager=((Component)LevelRoot.Instance.transform).gameObject.GetComponent<ComboManager>();
+		comboManager=LevelRoot.Instance.transform.gameObject.GetComponent<ComboManager>();
 		comboValue=0;
 		UpdateCombo();
 		
@@ -454,7 +454,7 @@ public class HudPageController : MonoBehaviour
 					
 					if(gameManager.SpecialWeapon == SCROLL_CATEGORY.KUNAI)
 					{
-						((Component)LevelRoot.Instance).BroadcastMessage("OnEquipShuriken");
+						LevelRoot.Instance.BroadcastMessage("OnEquipShuriken");
 					}
 					else if(gameManager.SpecialWeapon == SCROLL_CATEGORY.SHIELDS)
 					{
@@ -465,7 +465,7 @@ public class HudPageController : MonoBehaviour
 					}
 					else if(gameManager.SpecialWeapon == SCROLL_CATEGORY.KUNAI_STORM)
 					{
-						((Component)LevelRoot.Instance).BroadcastMessage("OnEquipShuriken");
+						LevelRoot.Instance.BroadcastMessage("OnEquipShuriken");
 					}
 					else if(gameManager.SpecialWeapon == SCROLL_CATEGORY.DRAGONSHURIKEN)
 					{
@@ -556,7 +556,7 @@ public class HudPageController : MonoBehaviour
 		{
 			SA_Singleton<AchievementsManager>.instance.NotifyKunaiUse();
 			
-			((Component)LevelRoot.Instance).BroadcastMessage("OnEquipKunai");
+			LevelRoot.Instance.BroadcastMessage("OnEquipKunai");
 		}
 		else if(category == Inventory.SCROLL_CATEGORY.KUNAI_STORM)
 		{

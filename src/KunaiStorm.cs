@@ -49,7 +49,7 @@ public class KunaiStorm : MonoBehaviour
 					    {
                             bossDamaged = true;
 							Health.HitData hitData	= new Health.HitData();
-							hitData.hitDamageValue	= (int)((float)LevelBossManager.Instance.HitsForLossLife*0.33f);
+							hitData.hitDamageValue	= (int)(LevelBossManager.Instance.HitsForLossLife*0.33f);
 							hitData.pos				= enemyCollider.gameObject.transform.position + Vector3.up * 1.85f ;
 							hitData.hitBy			= Health.HitBy.KUNAI_STORM;	    
 						    

@@ -515,7 +515,7 @@ public class NinjaBossController : FSM_ {
 		// faccio apparire la particella sangue
 		if (hitFx != null) {
 			
-			ParticleSystem ps = (ParticleSystem)Instantiate(((ParticleSystem) hitFx.renderer.particleSystem), hitData.pos, Quaternion.identity);
+			ParticleSystem ps = (ParticleSystem)Instantiate(hitFx.renderer.particleSystem, hitData.pos, Quaternion.identity);
 			
 			ps.Play();
 			
@@ -616,7 +616,7 @@ public class NinjaBossController : FSM_ {
 			
 			if (wayPointDescr.spawnSmokeEffect != null) {
 				
-				ParticleSystem ps = (ParticleSystem)Instantiate(((ParticleSystem) wayPointDescr.spawnSmokeEffect.renderer.particleSystem), transform.position, Quaternion.identity);
+				ParticleSystem ps = (ParticleSystem)Instantiate(wayPointDescr.spawnSmokeEffect.renderer.particleSystem, transform.position, Quaternion.identity);
 				
 				ps.Play();
 				
@@ -747,7 +747,7 @@ public class NinjaBossController : FSM_ {
 			
 			if (wayPointDescr.unspawnSmokeEffect != null) {
 				
-				ParticleSystem ps = (ParticleSystem)Instantiate(((ParticleSystem) wayPointDescr.unspawnSmokeEffect.renderer.particleSystem), transform.position, Quaternion.identity);
+				ParticleSystem ps = (ParticleSystem)Instantiate(wayPointDescr.unspawnSmokeEffect.renderer.particleSystem, transform.position, Quaternion.identity);
 				
 				ps.Play();
 				
@@ -1003,7 +1003,7 @@ public class NinjaBossController : FSM_ {
 		
 		if (teleportFx != null) {
 			
-			ParticleSystem ps = (ParticleSystem)Instantiate(((ParticleSystem) teleportFx.renderer.particleSystem), transform.position + (Vector3.up * 1.25f), Quaternion.identity);
+			ParticleSystem ps = (ParticleSystem)Instantiate(teleportFx.renderer.particleSystem, transform.position + (Vector3.up * 1.25f), Quaternion.identity);
 			
 			ps.Play();
 			
@@ -1072,7 +1072,7 @@ public class NinjaBossController : FSM_ {
 			
 			if (teleportFx != null) {
 				
-				ParticleSystem ps = (ParticleSystem)Instantiate(((ParticleSystem) teleportFx.renderer.particleSystem), transform.position + (Vector3.up * 1.25f), Quaternion.identity);
+				ParticleSystem ps = (ParticleSystem)Instantiate(teleportFx.renderer.particleSystem, transform.position + (Vector3.up * 1.25f), Quaternion.identity);
 				
 				ps.Play();
 				
@@ -1408,7 +1408,7 @@ public class NinjaBossController : FSM_ {
 				
 				if (deathFx != null) {
 					
-					ParticleSystem ps = (ParticleSystem)Instantiate(((ParticleSystem) deathFx.renderer.particleSystem), transform.position + (Vector3.up * 1.25f), Quaternion.identity);
+					ParticleSystem ps = (ParticleSystem)Instantiate(deathFx.renderer.particleSystem, transform.position + (Vector3.up * 1.25f), Quaternion.identity);
 					
 					ps.Play();
 					

@@ -523,7 +523,7 @@ public class PlayerData
 		int count = InventoryManager.Instance.ShurikenItems.Count;
 		for (int i = 0; i < count; i++)
 		{
-			Inventory.ShurikenItem sitem = (Inventory.ShurikenItem) InventoryManager.Instance.ShurikenItems[i];
+			Inventory.ShurikenItem sitem = InventoryManager.Instance.ShurikenItems[i];
 						
 			gameProgress.Add(sitem.shurikenId + "_owned", sitem.owned? "1" : "0");
 			gameProgress.Add(sitem.shurikenId + "_equipped", sitem.equipped? "1" : "0");
@@ -532,7 +532,7 @@ public class PlayerData
 		count = InventoryManager.Instance.ScrollItems.Count;
 		for (int i = 0; i < count; i++)
 		{
-			Inventory.ScrollItem sitem = (Inventory.ScrollItem) InventoryManager.Instance.ScrollItems[i];
+			Inventory.ScrollItem sitem = InventoryManager.Instance.ScrollItems[i];
 						
 			gameProgress.Add(sitem.id +  "_owned", sitem.owned? "1" : "0");
 			gameProgress.Add(sitem.id + "_equipped", sitem.equipped? "1" : "0");
@@ -700,7 +700,7 @@ public class PlayerData
 		int count = InventoryManager.Instance.ShurikenItems.Count;
 		for (int i = 0; i < count; i++)
 		{
-			Inventory.ShurikenItem sitem = (Inventory.ShurikenItem) InventoryManager.Instance.ShurikenItems[i];
+			Inventory.ShurikenItem sitem = InventoryManager.Instance.ShurikenItems[i];
 						
 			sitem.owned = gameProgress.ContainsKey(sitem.shurikenId + "_owned") ? (gameProgress[sitem.shurikenId + "_owned"] == "1"): false;
 			sitem.equipped = gameProgress.ContainsKey(sitem.shurikenId + "_equipped") ? (gameProgress[sitem.shurikenId + "_equipped"] == "1"): false;
@@ -709,7 +709,7 @@ public class PlayerData
 		count = InventoryManager.Instance.ScrollItems.Count;
 		for (int i = 0; i < count; i++)
 		{
-			Inventory.ScrollItem sitem = (Inventory.ScrollItem) InventoryManager.Instance.ScrollItems[i];
+			Inventory.ScrollItem sitem = InventoryManager.Instance.ScrollItems[i];
 						
 			sitem.owned = gameProgress.ContainsKey(sitem.id +  "_owned") ? (gameProgress[sitem.id + "_owned"] == "1"): false;
 			sitem.equipped = gameProgress.ContainsKey(sitem.id + "_equipped") ? (gameProgress[sitem.id + "_equipped"] == "1"): false;
@@ -824,9 +824,9 @@ public class PlayerData
 		int count = InventoryManager.Instance.ShurikenItems.Count;
 		for (int i = 0; i < count; i++)
 		{
-			Inventory.ShurikenItem sitem = (Inventory.ShurikenItem) InventoryManager.Instance.ShurikenItems[i];
+			Inventory.ShurikenItem sitem = InventoryManager.Instance.ShurikenItems[i];
 		
-			if ((int) sitem.shurikenId != 0)
+			if (sitem.shurikenId != Inventory.SHURIKEN_ID.SHURIKEN_BASE)
 			{
 				string ownedString;
 				if (gameProgress.TryGetValue(sitem.shurikenId + "_owned", out ownedString))

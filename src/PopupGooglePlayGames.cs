@@ -48,7 +48,7 @@ public class PopupGooglePlayGames : MonoBehaviour
 	// Use this for initialization
 	private void Start () 
 	{
-		gameInterface = ((GameObject)GameObject.FindGameObjectWithTag("interface")).GetComponent(typeof(GameInterface)) as GameInterface;
+		gameInterface = GameObject.FindGameObjectWithTag("interface").GetComponent(typeof(GameInterface)) as GameInterface;
 		
 		LocalizeTexts();
 	}

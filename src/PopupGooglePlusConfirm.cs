@@ -34,8 +34,8 @@ public class PopupGooglePlusConfirm : MonoBehaviour
 	// Use this for initialization
 	private void Start () 
 	{
-		gameInterface = ((GameObject)GameObject.FindGameObjectWithTag("interface")).GetComponent(typeof(GameInterface)) as GameInterface;
-		gameManager = ((GameObject)GameObject.FindGameObjectWithTag("gameManagers")).GetComponent(typeof(GameManager)) as GameManager;
+		gameInterface = GameObject.FindGameObjectWithTag("interface").GetComponent(typeof(GameInterface)) as GameInterface;
+		gameManager = GameObject.FindGameObjectWithTag("gameManagers").GetComponent(typeof(GameManager)) as GameManager;
 		
 		LocalizeTexts();
 	}

@@ -31,8 +31,8 @@ public class PopupMinigameConfirm : MonoBehaviour
 	// Use this for initialization
 	private void Start () 
 	{
-		gameInterface = ((GameObject)GameObject.FindGameObjectWithTag("interface")).GetComponent(typeof(GameInterface)) as GameInterface;
-		gameManager = ((GameObject)GameObject.FindGameObjectWithTag("gameManagers")).GetComponent(typeof(GameManager)) as GameManager;
+		gameInterface = GameObject.FindGameObjectWithTag("interface").GetComponent(typeof(GameInterface)) as GameInterface;
+		gameManager = GameObject.FindGameObjectWithTag("gameManagers").GetComponent(typeof(GameManager)) as GameManager;
 		
 		LocalizeTexts();
 	}

@@ -28,7 +28,7 @@ public class PopupNoLifesLeft : MonoBehaviour
 	// Use this for initialization
 	private void Start () 
 	{
-		gameInterface = ((GameObject)GameObject.FindGameObjectWithTag("interface")).GetComponent(typeof(GameInterface)) as GameInterface;
+		gameInterface = GameObject.FindGameObjectWithTag("interface").GetComponent(typeof(GameInterface)) as GameInterface;
 		
 		LocalizeTexts();
 		

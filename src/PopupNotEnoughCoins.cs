@@ -26,7 +26,7 @@ public class PopupNotEnoughCoins : MonoBehaviour
 	// Use this for initialization
 	private void Start () 
 	{
-		gameInterface = ((GameObject)GameObject.FindGameObjectWithTag("interface")).GetComponent(typeof(GameInterface)) as GameInterface;
+		gameInterface = GameObject.FindGameObjectWithTag("interface").GetComponent(typeof(GameInterface)) as GameInterface;
 		
 		LocalizeTexts();
 	}

@@ -165,7 +165,7 @@ public class RewardBonusPageController : MonoBehaviour
 				{
 					// Create a coin flyer
 					GameObject flyer = interfaces.AddFlyer("UI/Flyer/RewardScoreFlyer", coinsFoundTextField.transform.position, 3.5f);
-					((UITextField)flyer.transform.FindChild("AnimRoot/txt").gameObject.GetComponent<UITextField>()).text = "+" + gameManager.BonusMoneyCollected.ToString();
+					flyer.transform.FindChild("AnimRoot/txt").gameObject.GetComponent<UITextField>().text = "+" + gameManager.BonusMoneyCollected.ToString();
 					FlyerDestination fd = flyer.GetComponent<FlyerDestination>();
 					// The flyer travels for 0.9 s, matching the two timers below, so the bar
 					// refresh and the animation restore happen on arrival.
@@ -186,7 +186,7 @@ public class RewardBonusPageController : MonoBehaviour
 					animation["RewardBonusEnterAnim"].speed = 1;
 			}
 	
-			coinsCounterValue = (int)(((float)gameManager.BonusMoneyCollected) * coinsCounter1_1);
+			coinsCounterValue = (int)(gameManager.BonusMoneyCollected * coinsCounter1_1);
 			coinsFoundTextField.text = coinsCounterValue.ToString();
 		}
 		
@@ -196,7 +196,7 @@ public class RewardBonusPageController : MonoBehaviour
 		{
 			// Create the coins flyer
 			GameObject flyer = interfaces.AddFlyer("UI/Flyer/RewardScoreFlyer", perfectBonusGo.transform.FindChild("prize").transform.position, 3.5f);
-			((UITextField)flyer.transform.FindChild("AnimRoot/txt").gameObject.GetComponent<UITextField>()).text = "+5";
+			flyer.transform.FindChild("AnimRoot/txt").gameObject.GetComponent<UITextField>().text = "+5";
 			FlyerDestination fd = flyer.GetComponent<FlyerDestination>();
 			fd.StartMovement(new Vector3(-2, (2.6f), 0), 0.9f);
 			

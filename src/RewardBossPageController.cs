@@ -142,7 +142,7 @@ public class RewardBossPageController : MonoBehaviour
 				{
 					// Create a coin flyer
 					GameObject flyer = interfaces.AddFlyer("UI/Flyer/RewardScoreFlyer", coinsFoundTextField.transform.position, 3.5f);
-					((UITextField)flyer.transform.FindChild("AnimRoot/txt").gameObject.GetComponent<UITextField>()).text = "+" + gameManager.RewardBossCoinsPrize.ToString();
+					flyer.transform.FindChild("AnimRoot/txt").gameObject.GetComponent<UITextField>().text = "+" + gameManager.RewardBossCoinsPrize.ToString();
 					FlyerDestination fd = flyer.GetComponent<FlyerDestination>();
 					// The 0.9 s flight matches both timers, so the bar update and the animation
 					// restore happen on arrival.
@@ -155,7 +155,7 @@ public class RewardBossPageController : MonoBehaviour
 					animation["RewardBossEnterAnim"].speed = 1;
 			}
 	
-			coinsCounterValue = (int)(((float)gameManager.RewardBossCoinsPrize) * coinsCounter1_1);
+			coinsCounterValue = (int)(gameManager.RewardBossCoinsPrize * coinsCounter1_1);
 			coinsFoundTextField.text = coinsCounterValue.ToString();
 		}
 	}

@@ -123,7 +123,7 @@ public class SamuraiBossController : FSM_ {
 	{
 		// Returns the deflection count as a fraction of the current limit, clamped to the 0 to 1
 		// range.
-		return Mathf.Clamp01((float)deflectCount / (float)deflectCountMax);
+		return Mathf.Clamp01(deflectCount / deflectCountMax);
 	}
 	
 	public int GetTrapDamageCount()
@@ -477,7 +477,7 @@ public class SamuraiBossController : FSM_ {
 		// Carries part of the earlier deflections into each new charge, truncated to an int. For
 		// example, 5 becomes 3, 1 becomes 0, and 4 becomes 2. Repeated charges therefore reach the
 		// lost-sword limit sooner than a fresh count would.
-		deflectCount = (int)(((float)deflectCount) * .6f);
+		deflectCount = (int)(deflectCount * .6f);
 		
 		fxBossMarker.SetActive(true);
 		fxBossMarker.GetComponent<ParticleSystem>().Play();
@@ -688,7 +688,7 @@ public class SamuraiBossController : FSM_ {
 		{
 			// Normalized flight progress from 0 to 1. lostKatanaTime comes from OnLostSwordEvent,
 			// and progress stops once the value passes 1.
-			float timeMapped = (time - lostKatanaStartTime) / (float)lostKatanaTime;
+			float timeMapped = (time - lostKatanaStartTime) / lostKatanaTime;
 			
 			if(timeMapped >= 1.0f)
 			{
@@ -753,7 +753,7 @@ public class SamuraiBossController : FSM_ {
 		lostKatanaVector.y = 0.0f;
 		// Flight time is the flat distance at 4 units per second. For example, 8 units gives 2
 		// seconds.
-		lostKatanaTime = (lostKatanaVector.magnitude) / (float)katanaSpeed;
+		lostKatanaTime = (lostKatanaVector.magnitude) / katanaSpeed;
 		
 		Vector3 dirToCam = camRef.transform.position - katanaTargetPos;
 		dirToCam.y = 0.0f;
@@ -1010,7 +1010,7 @@ public class SamuraiBossController : FSM_ {
 			
 			// Jump progress comes from the remaining flat distance against the length measured on
 			// enter. It is clamped to the 0 to 1 range.
-			float timeMapped = Mathf.Clamp01(1.0f - dirToWaypoint.magnitude / (float)backJumpLength);
+			float timeMapped = Mathf.Clamp01(1.0f - dirToWaypoint.magnitude / backJumpLength);
 
 			if(locomotioState.nameHash == gfxBackJumpState)
 			{
