@@ -62,23 +62,18 @@ public class CameraStepMovementController : MonoBehaviour {
 		// duration; with b=0, c=1 and t=d/2 it returns 0.5.
 		if (((t /= d / 2) < 1))
 			return c / 2 * t * t + b;
-		float f = -c / 2;
-		float tf = --t;
-		return f * (tf * (tf - 2) - 1) + b;
+		t--;
+		return -c / 2 * (t * (t - 2) - 1) + b;
 	}
 	
 	float EaseInQuad(float t, float b, float c, float d) {
-		float tf = c;
-		float tt2 = t / d;
-		t = tt2;
-		return tf * tt2 * t + b;
+		t /= d;
+		return c * t * t + b;
 	}
 	
 	float EaseOutQuad(float t, float b, float c, float d) {
-		float tf = -c;
-		float tt1 = t / d;
-		t = tt1;
-		return tf * tt1 * (t - 2) + b;
+		t /= d;
+		return -c * t * (t - 2) + b;
 	}
 	
 	public int CurrentStep { 

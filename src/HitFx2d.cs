@@ -18,11 +18,9 @@ public class HitFx2d : MonoBehaviour {
 
 		if (sword)
 		{
-			int tmp = hits.Count;
-
 			// Range with ints excludes the maximum, so any index 0..Count-1 is valid; an empty
 			// list would throw.
-			GameObject hit = hits[UnityEngine.Random.Range(0, tmp)];
+			GameObject hit = hits[UnityEngine.Random.Range(0, hits.Count)];
 			hit.SetActive(true);
 		}
 	}

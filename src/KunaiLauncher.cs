@@ -111,8 +111,7 @@ public class KunaiLauncher : MonoBehaviour
         if(recharging == true)
 		{
 			//reset timer
-            float timeF				= TimeManager.GetTime;
-            rechargingStartTime		= timeF;            
+            rechargingStartTime		= TimeManager.GetTime;
 		}
 	}
 	

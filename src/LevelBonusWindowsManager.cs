@@ -70,7 +70,7 @@ public class LevelBonusWindowsManager: MonoBehaviour {
 		/// and waypoint_1, and an entity door needs at least one waypoint child because the enemy
 		/// spawns on the first one.
 		/// </summary>
-		public void Init(EntityManager.EntityCategory _entityCategory) {
+		public void Init(EntityManager.EntityCategory entityCategory) {
 			anim				= doorGo.transform.FindChild("PalaceDoorsAni").gameObject.GetComponent<Animation>();
 			spawnGo				= doorGo.transform.FindChild("spawnPos").gameObject;
 			
@@ -94,8 +94,6 @@ public class LevelBonusWindowsManager: MonoBehaviour {
 			} else if(doorType == DoorType.ENTITY) {
 				// ENTITY
 				GameObject waypoint0			= waypointList[0];
-				
-				EntityManager.EntityCategory entityCategory		= _entityCategory;
 				
 				
 				GameObject enemyGo				= EntityManager.Instance.Spawn(entityCategory, waypoint0.transform.position, waypoint0.transform.rotation, waypoint0.transform.localScale);

@@ -433,8 +433,7 @@ public class PlayerData
 		System.TimeSpan timeDiff = DateTime.Now - lastPlayDateTime;
 		if (timeDiff.TotalSeconds > 0)
 		{
-			long seconds = (long) timeDiff.TotalSeconds;
-			return seconds;
+			return (long) timeDiff.TotalSeconds;
 		}
 		else
 		{

@@ -1186,8 +1186,7 @@ public class SamuraiBossController : FSM_ {
 		{
 			transform.LookAt(transform.position + dirToWaypoint);
 			
-			float speSpeed = enemySpeed;
-			moveVector = dirToWaypoint.normalized * speSpeed;
+			moveVector = dirToWaypoint.normalized * enemySpeed;
 			
 			// While the animator is still in Stay, the boss moves at 40% speed, so it does not
 			// slide before the walk cycle starts.

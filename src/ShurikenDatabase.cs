@@ -39,8 +39,7 @@ public class ShurikenDatabase : MonoBehaviour {
 	/// </summary>
 	public GameObject SpawnShuriken(ShurikenType shurikenType, Vector3 pos, Quaternion q, Vector3 scale) {
 		ObjectPool op;
-		bool b = poolDictionary.TryGetValue (shurikenType, out op);
-		if (!b) {
+		if (!poolDictionary.TryGetValue (shurikenType, out op)) {
 			Debug.Log("NON SO DI COSA PARLI");
 		}
 		return op.Spawn (pos, q, scale);
