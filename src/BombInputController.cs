@@ -110,8 +110,8 @@ public class BombInputController : MonoBehaviour {
 				
 				// Speed is in screen diagonals per second, so 1.5 is about one and a half screen
 				// diagonals per second regardless of resolution.
-				float a = (point - fingerData.dragLastPoint).magnitude;
-				float vel = a / (diagonalScreen * dt);
+				float moveDist = (point - fingerData.dragLastPoint).magnitude;
+				float vel = moveDist / (diagonalScreen * dt);
 				// Slow movement held for more than 0.025 s ends the drag here, before the finger
 				// lifts.
 				if(vel < 1.5f) {

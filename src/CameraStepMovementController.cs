@@ -169,17 +169,17 @@ public class CameraStepMovementController : MonoBehaviour {
 			// Pushes the start time forward by the slowed fraction, so a speed of 0 pauses the
 			// path's progress.
 			startMoveTime += dt * (1.0f - intSpeed);
-			float speed = Time.time - startMoveTime;
+			float elapsed = Time.time - startMoveTime;
 			float percent = 1.0f;
-			if(speed < moveTime) {
+			if(elapsed < moveTime) {
 				if(interpolationType == InterpolationType.EaseInOutQuad)
-					percent = EaseInOutQuad(speed, 0.0f, 1.0f, moveTime);
+					percent = EaseInOutQuad(elapsed, 0.0f, 1.0f, moveTime);
 				else if(interpolationType == InterpolationType.Constant)
-					percent = speed / moveTime;
+					percent = elapsed / moveTime;
 				else if(interpolationType == InterpolationType.EaseInQuad)
-					percent = EaseInQuad(speed, 0.0f, 1.0f, moveTime);
+					percent = EaseInQuad(elapsed, 0.0f, 1.0f, moveTime);
 				else if(interpolationType == InterpolationType.EaseOutQuad)
-					percent = EaseOutQuad(speed, 0.0f, 1.0f, moveTime);
+					percent = EaseOutQuad(elapsed, 0.0f, 1.0f, moveTime);
 			}
 			
 			wantedPos = Vector3.Lerp(steps[currentStep].transform.position, steps[currentStep+1].transform.position, percent);

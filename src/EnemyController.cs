@@ -561,12 +561,12 @@ public class EnemyController : FSM_ {
 		//ensure that entity can shoot (all enemy except kunoichi)
 		shootState = anim.GetCurrentAnimatorStateInfo(2);
 		hitState = anim.GetCurrentAnimatorStateInfo(4);	//discard status
-		// Spawn starts once the shoot layer has left its empty state, which shows the animator is
-		// evaluating; a hit state also counts.
-		bool ready = !(shootState.nameHash == gfxShotEmptyState);
-		ready = ready || hitState.nameHash == gfxHitState;
+		// Spawn waits while the shoot layer is out of its empty state or the hit layer is in its
+		// hit state.
+		bool wait = !(shootState.nameHash == gfxShotEmptyState);
+		wait = wait || hitState.nameHash == gfxHitState;
 
-		if(!ready) {
+		if(!wait) {
 			State = Spawn;
 		}
 	}
@@ -590,13 +590,13 @@ public class EnemyController : FSM_ {
 
 		enemyCollider.enabled = false;
 
-		bool spawnAnimFlag = false;
+		bool instantSpawn = false;
 		EnemyWayPointDescr wayPointData = wayPointList[currenWayPoint].GetComponent<EnemyWayPointDescr>();
 		if(wayPointData != null) {
 			// NONE means no spawn animation: the enemy appears already standing and goes straight
 			// to Stopped.
 			if(wayPointData.spawAnim == EnemyWayPointDescr.SpawnAnim.NONE) {
-				spawnAnimFlag = true;
+				instantSpawn = true;
 			}
 			
 			//smoke effect can sit only on enemy spawn waypoint
@@ -607,7 +607,7 @@ public class EnemyController : FSM_ {
 			}
 		}
 
-		if(spawnAnimFlag) {
+		if(instantSpawn) {
 			anim.Play(gfxStayState, 0);
 			
 			foreach(SkinnedMeshRenderer skinnedMeshRenderer in skinnedMeshRenderers) {
@@ -658,12 +658,12 @@ public class EnemyController : FSM_ {
 		
 		enemyCollider.enabled = false;
 		
-		bool unspawnAnimFlag = false;
+		bool instantUnspawn = false;
 		EnemyWayPointDescr wayPointData = wayPointList[currenWayPoint].GetComponent<EnemyWayPointDescr>();
 		if(wayPointData != null) {
 			// With no unspawn animation the enemy is returned to the pool at once.
 			if(wayPointData.unspawAnim == EnemyWayPointDescr.UnspawnAnim.NONE) {
-				unspawnAnimFlag = true;
+				instantUnspawn = true;
 			}
 			
 			//smoke effect can sit only on enemy unspawn waypoint
@@ -674,7 +674,7 @@ public class EnemyController : FSM_ {
 			}
 		}
 
-		if(unspawnAnimFlag) {
+		if(instantUnspawn) {
 			Finished();
 		}
 		else {

@@ -517,7 +517,7 @@ public class GameManager : MonoBehaviour {
 		eventPropMinigame++;
 
 		// minigame_played = getValue("minigame_played");
-		int combiMinigamePlayed = PlayerPrefs.GetInt("minigame_played", 0);
+		int minigamePlayed = PlayerPrefs.GetInt("minigame_played", 0);
 		
 		// if coins >= 5 AND
 		// ((minigame_played < 1 AND
@@ -530,9 +530,9 @@ public class GameManager : MonoBehaviour {
 		//   prop_tot < 4 AND
 		//   event_prop_minigame > prop_tot + 4))
 		bool show = PlayerData.Coins >= 5 &&
-					( (combiMinigamePlayed < 1 && propTot == 0)
-					|| (combiMinigamePlayed < 1 && eventPropMinigame > propTot + 2)
-					|| (combiMinigamePlayed < 5 && 
+					( (minigamePlayed < 1 && propTot == 0)
+					|| (minigamePlayed < 1 && eventPropMinigame > propTot + 2)
+					|| (minigamePlayed < 5 && 
 		                propTot < 4 && 
 		                eventPropMinigame > propTot + 4)
 					);

@@ -248,9 +248,9 @@ public class GeishaController : FSM_
 
 		if(hitFx!=null)
 		{
-			ParticleSystem particusFxGO = Object.Instantiate(hitFx.renderer.particleSystem, hitData.pos, Quaternion.identity) as ParticleSystem;
-			particusFxGO.Play();
-			Object.Destroy(particusFxGO.gameObject, 4.0f);
+			ParticleSystem ps = Object.Instantiate(hitFx.renderer.particleSystem, hitData.pos, Quaternion.identity) as ParticleSystem;
+			ps.Play();
+			Object.Destroy(ps.gameObject, 4.0f);
 		}
 	}
 
@@ -294,10 +294,10 @@ public class GeishaController : FSM_
 		EnemyWayPointDescr edw = wayPointList[currenWayPoint].GetComponent< EnemyWayPointDescr >();
 		if( edw != null && edw.spawnSmokeEffect != null )
 		{
-			ParticleSystem fxStun = Object.Instantiate( edw.spawnSmokeEffect.renderer.particleSystem, transform.position, Quaternion.identity) as ParticleSystem;
+			ParticleSystem ps = Object.Instantiate( edw.spawnSmokeEffect.renderer.particleSystem, transform.position, Quaternion.identity) as ParticleSystem;
 
-			fxStun.Play();
-			Object.Destroy(fxStun.gameObject, 4.0f);
+			ps.Play();
+			Object.Destroy(ps.gameObject, 4.0f);
 		}
 
 		anim.Play( IsLevelBonusWindow ? gfxStay2State : gfxStay1State, 0);
@@ -335,9 +335,9 @@ public class GeishaController : FSM_
 			{
 				if(deathFx!=null)
 				{
-					ParticleSystem particusFxGO = Object.Instantiate(deathFx.renderer.particleSystem, transform.position + Vector3.up*1.25f, Quaternion.identity) as ParticleSystem;
-					particusFxGO.Play();
-					Object.Destroy(particusFxGO.gameObject, 4.0f);
+					ParticleSystem ps = Object.Instantiate(deathFx.renderer.particleSystem, transform.position + Vector3.up*1.25f, Quaternion.identity) as ParticleSystem;
+					ps.Play();
+					Object.Destroy(ps.gameObject, 4.0f);
 
 					AudioManager.Instance.Play3DSound( gameObject, "NinjaPuff", false );
 				}

@@ -183,20 +183,20 @@ public class KunaiLauncher : MonoBehaviour
 			{
 				if(this.tollerance > 0)
 				{
-					bool isNotBowCaptureLevel = WorldConfiguration.CurrentMission.missionType != WorldConfiguration.Mission.MissionType.BONUS_WINDOWS;
+					bool isNotBonusWindowsLevel = WorldConfiguration.CurrentMission.missionType != WorldConfiguration.Mission.MissionType.BONUS_WINDOWS;
 					
 					Vector3 dirTol			= new Vector3(0,0,0);
 					GameObject[] enemyGos	= GameObject.FindGameObjectsWithTag("enemy");
 					minAngle				= -1;
-					Entity enemyCollider;
+					Entity entity;
 					float mulValue = 1;
 					foreach(GameObject enemyGo in enemyGos)
 					{
 						if(enemyGo.activeInHierarchy)
 						{
-							enemyCollider		= enemyGo.GetComponent<EnemyCapsuleInfo>().enemyGo.GetComponent<Entity>();
+							entity		= enemyGo.GetComponent<EnemyCapsuleInfo>().enemyGo.GetComponent<Entity>();
 							mulValue			= 1;
-							if(enemyCollider.Innocent)
+							if(entity.Innocent)
 							{
 								// Tripling the angle makes innocents much harder to snap onto,
 								// e.g. 5 degrees counts as 15.
@@ -206,7 +206,7 @@ public class KunaiLauncher : MonoBehaviour
 							Vector3 dir2		= dir;
 							Vector3 dir3		= (enemyGo.transform.TransformPoint(new Vector3(0, 1, 0)) - launchStart.position);
 							
-							if(isNotBowCaptureLevel && !enemyCollider.Innocent)
+							if(isNotBonusWindowsLevel && !entity.Innocent)
 							{
 								// Outside BONUS_WINDOWS missions, half the vertical gap to
 								// non-innocents is forgiven, so a low or high swipe still locks
@@ -221,7 +221,7 @@ public class KunaiLauncher : MonoBehaviour
 								
 								// Leads the target by 0.2 seconds of its SpeedVector, aiming one
 								// unit above its origin.
-								dir3				= enemyGo.transform.TransformPoint(new Vector3(0, 1, 0)) + enemyCollider.SpeedVector * 0.2f - launchStart.position;
+								dir3				= enemyGo.transform.TransformPoint(new Vector3(0, 1, 0)) + entity.SpeedVector * 0.2f - launchStart.position;
 								dirTol				= dir3;
 							}
 						}						

@@ -28,20 +28,20 @@ public class KunaiStorm : MonoBehaviour
             cameraStepMovementController.StartShake(sd);
             
             GameObject[] enemyGos	= GameObject.FindGameObjectsWithTag("enemy");
-            Entity enemyCollider;
+            Entity entity;
 			
 			foreach(GameObject enemyGo in enemyGos)
             {
 				if(enemyGo.activeInHierarchy)
 				{
-                    enemyCollider	 = enemyGo.GetComponent<EnemyCapsuleInfo>().enemyGo.GetComponent<Entity>();
+                    entity	 = enemyGo.GetComponent<EnemyCapsuleInfo>().enemyGo.GetComponent<Entity>();
 					
-					if(enemyCollider.IsActive == false) 					continue;	
-					if(enemyCollider.Innocent == true) 						continue;		
-					if(time - enemyCollider.SpawnTime < 0.5f) 				continue;
+					if(entity.IsActive == false) 					continue;	
+					if(entity.Innocent == true) 						continue;		
+					if(time - entity.SpawnTime < 0.5f) 				continue;
                 
-					if(enemyCollider.Category == EntityManager.EntityCategory.NINJA_BOSS || 
-                       enemyCollider.Category == EntityManager.EntityCategory.KUNOICI_BOSS)
+					if(entity.Category == EntityManager.EntityCategory.NINJA_BOSS || 
+                       entity.Category == EntityManager.EntityCategory.KUNOICI_BOSS)
 					{
                         // Bosses are hit only once per storm, for a third of HitsForLossLife,
                         // truncated; e.g. 10 gives 3.
@@ -50,10 +50,10 @@ public class KunaiStorm : MonoBehaviour
                             bossDamaged = true;
 							Health.HitData hitData	= new Health.HitData();
 							hitData.hitDamageValue	= (int)(LevelBossManager.Instance.HitsForLossLife*0.33f);
-							hitData.pos				= enemyCollider.gameObject.transform.position + Vector3.up * 1.85f ;
+							hitData.pos				= entity.gameObject.transform.position + Vector3.up * 1.85f ;
 							hitData.hitBy			= Health.HitBy.KUNAI_STORM;	    
 						    
-							enemyCollider.SendMessage("OnHit", hitData, SendMessageOptions.DontRequireReceiver);
+							entity.SendMessage("OnHit", hitData, SendMessageOptions.DontRequireReceiver);
 						}
 					}
 					else 
@@ -61,10 +61,10 @@ public class KunaiStorm : MonoBehaviour
 						Health.HitData hitData	= new Health.HitData();
 						// Regular enemies take a flat 50 on every tick.
 						hitData.hitDamageValue	= 50;
-						hitData.pos				= enemyCollider.gameObject.transform.position + Vector3.up * 1.85f ;
+						hitData.pos				= entity.gameObject.transform.position + Vector3.up * 1.85f ;
 						hitData.hitBy			= Health.HitBy.KUNAI_STORM;
 					
-						enemyCollider.SendMessage("OnHit", hitData, SendMessageOptions.DontRequireReceiver);
+						entity.SendMessage("OnHit", hitData, SendMessageOptions.DontRequireReceiver);
 					}
 				}
 				

@@ -152,13 +152,13 @@ public class RewardBonusPageController : MonoBehaviour
 			// This is the progress from 0 to 1 of the count-up. With speed 3 it completes in about
 			// 0.33 s. For example, 12 coins at 0.2 s gives 0.6 and shows 7, because the int cast
 			// truncates.
-			float coinsCounter1_1 = (time - coinsCounterStartTime) * speed;
-			if (coinsCounter1_1 > 1)
+			float counterProgress = (time - coinsCounterStartTime) * speed;
+			if (counterProgress > 1)
 			{
 				// Clamping to 1 makes the last frame show the exact total, and resetting the start
 				// time stops the counter after this frame.
 				coinsCounterStartTime = -1;
-				coinsCounter1_1 = 1;
+				counterProgress = 1;
 				// With zero coins there is no flyer, so the enter animation resumes at once
 				// instead of waiting on a timer.
 				if (gameManager.BonusMoneyCollected > 0)
@@ -186,7 +186,7 @@ public class RewardBonusPageController : MonoBehaviour
 					animation["RewardBonusEnterAnim"].speed = 1;
 			}
 	
-			coinsCounterValue = (int)(gameManager.BonusMoneyCollected * coinsCounter1_1);
+			coinsCounterValue = (int)(gameManager.BonusMoneyCollected * counterProgress);
 			coinsFoundTextField.text = coinsCounterValue.ToString();
 		}
 		

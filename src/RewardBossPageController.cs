@@ -131,11 +131,11 @@ public class RewardBossPageController : MonoBehaviour
 		{
 			// At speed 3 the count-up finishes in about 0.33 s. A prize of 30 at 0.1 s shows 9,
 			// after the int cast truncates.
-			float coinsCounter1_1 = (time - coinsCounterStartTime) * speed;
-			if (coinsCounter1_1 > 1)
+			float counterProgress = (time - coinsCounterStartTime) * speed;
+			if (counterProgress > 1)
 			{
 				coinsCounterStartTime = -1;
-				coinsCounter1_1 = 1;
+				counterProgress = 1;
 				// A zero prize gets no flyer, so the enter animation resumes at once, and the boss
 				// icon animation is not started here.
 				if (gameManager.RewardBossCoinsPrize > 0)
@@ -155,7 +155,7 @@ public class RewardBossPageController : MonoBehaviour
 					animation["RewardBossEnterAnim"].speed = 1;
 			}
 	
-			coinsCounterValue = (int)(gameManager.RewardBossCoinsPrize * coinsCounter1_1);
+			coinsCounterValue = (int)(gameManager.RewardBossCoinsPrize * counterProgress);
 			coinsFoundTextField.text = coinsCounterValue.ToString();
 		}
 	}

@@ -1233,13 +1233,13 @@ public class SamuraiBossController : FSM_ {
 	
 	void StoppedExec(float time) {
 		
-		Vector3 slowFactor = stoppedPos - transform.position;
-		slowFactor.y = 0.0f;
+		Vector3 dirToStoppedPos = stoppedPos - transform.position;
+		dirToStoppedPos.y = 0.0f;
 		// Drifts back toward the stop position only when pushed more than 0.25 units away, at 10%
 		// of walking speed.
-		if(slowFactor.magnitude > 0.25f)
+		if(dirToStoppedPos.magnitude > 0.25f)
 		{
-			moveVector = slowFactor.normalized * enemySpeed * 0.1f;
+			moveVector = dirToStoppedPos.normalized * enemySpeed * 0.1f;
 		}
 	
 		// Attacks start only after the intro has played and at least 2 seconds have passed in

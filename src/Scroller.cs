@@ -214,18 +214,18 @@ public class Scroller : MonoBehaviour {
     // activate all items in the current view only
     private void UpdateScrollerItemsActivation()
     {
-        bool checkRightSide;
+        bool visible;
         foreach (var item in items)
         {
             if (item == null) continue;
             
             // An item counts as visible when either its left or its right edge lies inside the
             // collider, so partly visible items stay active.
-            checkRightSide = theCollider2D.OverlapPoint(new Vector2(item.transform.position.x - item.w*0.5f, item.transform.position.y));
-            if (checkRightSide == false)
-                checkRightSide = theCollider2D.OverlapPoint(new Vector2(item.transform.position.x + item.w*0.5f, item.transform.position.y));
+            visible = theCollider2D.OverlapPoint(new Vector2(item.transform.position.x - item.w*0.5f, item.transform.position.y));
+            if (visible == false)
+                visible = theCollider2D.OverlapPoint(new Vector2(item.transform.position.x + item.w*0.5f, item.transform.position.y));
 
-            item.Activate(checkRightSide);
+            item.Activate(visible);
         }
     }
 

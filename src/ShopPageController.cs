@@ -450,8 +450,8 @@ public class ShopPageController : MonoBehaviour
 
 		// The life counter moves up by 0.12 (from 2.5 to 2.62) when the recharge timer is visible,
 		// to make room for the timer below it.
-		bool eZTxtIsVisible = lifeTimeTextField.gameObject.activeSelf;
-		if(eZTxtIsVisible) {
+		bool lifeTimeTxtIsVisible = lifeTimeTextField.gameObject.activeSelf;
+		if(lifeTimeTxtIsVisible) {
 			Vector3 lifeTimeTxtPos = lifeTimeTextField.transform.localPosition;
 			lifeTimeTxtPos.y = 2.32f;
 			lifeTimeTextField.transform.localPosition = lifeTimeTxtPos;
@@ -490,15 +490,15 @@ public class ShopPageController : MonoBehaviour
 					Inventory.ShurikenItem item = scroller.GetCurrentItem().gameObject.GetComponent<ShopInventoryItem>().shurikenItem;
 						
 						
-						string descrKey = Translator.Instance.GetText(item.shurikenId.ToString().ToLower() + "_descr");
+						string descrText = Translator.Instance.GetText(item.shurikenId.ToString().ToLower() + "_descr");
 						// Once the Google+ shuriken is owned and seen in the inventory, it shows a
 						// different description from the shop one.
 						if(item.shurikenId == Inventory.SHURIKEN_ID.GOOGLEPLUS_SHURIKEN && pageType == PageType.INVENTORY) {
-							descrKey = Translator.Instance.GetText("googleplus_shuriken_descr_owned");
+							descrText = Translator.Instance.GetText("googleplus_shuriken_descr_owned");
 						}
 
 
-						shopItemDescrTxt.text = descrKey;
+						shopItemDescrTxt.text = descrText;
 						shopItemNameTxt.text = Translator.Instance.GetText(item.shurikenId.ToString().ToLower());
 
 

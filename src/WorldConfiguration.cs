@@ -95,17 +95,17 @@ public class WorldConfiguration : MonoBehaviour {
 		string result = string.Empty;
 		if (System.DateTime.Now < WorldConfiguration.MissionLockDateTime)
 		{
-			TimeSpan element = WorldConfiguration.MissionLockDateTime - System.DateTime.Now;
+			TimeSpan timeLeft = WorldConfiguration.MissionLockDateTime - System.DateTime.Now;
 			// The hours branch also prints minutes and ends with a trailing space. Under one
 			// minute left, only the "less_then_1m" text is shown.
-			if (element.Hours > 0)
+			if (timeLeft.Hours > 0)
 			{
-				result = element.Hours.ToString() + " " + Translator.Instance.GetText("hours") + " "
-					+ element.Minutes.ToString() + " " + Translator.Instance.GetText("minutes") + " ";
+				result = timeLeft.Hours.ToString() + " " + Translator.Instance.GetText("hours") + " "
+					+ timeLeft.Minutes.ToString() + " " + Translator.Instance.GetText("minutes") + " ";
 			}
-			else if (element.Minutes > 0)
+			else if (timeLeft.Minutes > 0)
 			{
-				result = element.Minutes.ToString() + " " + Translator.Instance.GetText("minutes");
+				result = timeLeft.Minutes.ToString() + " " + Translator.Instance.GetText("minutes");
 			}
 			else
 			{
