@@ -13,9 +13,6 @@ public class LevelBossSamuraiManager : MonoBehaviour
     private CameraStepMovementController cameraStepMovementController;
     private int[] camStepsLoopIdxs;
     private int camStepsLoopId;
-    public LevelBossSamuraiManager()
-    {
-    }
 
     /// <summary>
     /// Difficulty 0 and 1 both give 2 supports, then one more per level up to 5 at difficulty 4.

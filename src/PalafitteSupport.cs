@@ -7,9 +7,6 @@ public class PalafitteSupport : MonoBehaviour
     public GameObject supportHitFeedbackGo;
     public List<GameObject> supportBrokenFxList;
     private bool trapEnabled;
-    public PalafitteSupport()
-    {
-    }
 
     void Awake()
     {

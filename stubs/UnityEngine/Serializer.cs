@@ -1,4 +1,4 @@
-// Engine stand-in: serialized fields. Builds prefabs and scenes from the JSON resource format (DESIGN.md) and
+// Engine stand-in: serialized fields. Builds prefabs and scenes from the JSON resource format (README.md) and
 // copies serialized fields when a hierarchy is instantiated.
 using System;
 using System.Collections;
