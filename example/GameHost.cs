@@ -180,7 +180,8 @@ public static class GameHost
 		return sb.ToString();
 	}
 
-	// What a throw can hit: a living enemy or innocent, an unbroken breakable, an enemy shuriken or bomb in flight.
+	// What a throw can hit: a living enemy or innocent, an unbroken breakable, an enemy shuriken or bomb in flight, an
+	// unbroken minigame object in the air (with its kind).
 	static string Target(GameObject go)
 	{
 		Entity e = go.GetComponent<Entity>();
@@ -191,6 +192,8 @@ public static class GameHost
 		Shuriken s = go.GetComponent<Shuriken>();
 		if (s != null && s.IsEnemyShuriken && s.collider.enabled && !s.Hit) return "weapon";
 		if (go.GetComponent<Bomb>() != null && go.collider.enabled && go.layer == LayerMask.NameToLayer("enemyBomb")) return "weapon";
+		ObjectLaunched o = go.GetComponent<ObjectLaunched>();
+		if (o != null && o.launched && !o.IsBroken()) return "launched " + o.objectType;
 		return null;
 	}
 

@@ -688,6 +688,7 @@ public class RewardPageController : MonoBehaviour
 		
 		coinsFoundTextField.text = gameManager.BonusMoneyCollected.ToString();
 		levelScoreTextField.text = levelScore.ToString();
+		longestComboTextField.text = gameManager.MaxComboReached.ToString();
 		enemiesKilledTextField.text = gameManager.EnemyKilled.ToString() + "/" + gameManager.EnemySpawned.ToString();
 		objectsBrokenTextField.text = gameManager.BreakableDone.ToString() + "/" + gameManager.BreakableTot.ToString();
 		

@@ -447,7 +447,10 @@ public class LevelTests
 		Assert.Equal((36, 15), (game.EnemyKilled, game.BreakableDone));
 		int best = game.LevelScore + game.GetStarScore(1) + game.GetStarScore(2) + game.GetStarScore(3);
 		Play.UntilState(GameInterface.RewardPage, 10);
+		// Skip at once still writes the longest combo.
+		Play.Tap("SkipBtn");
 		Host.Run(1);
+		Assert.Equal(game.MaxComboReached.ToString(), UnityEngine.Object.FindObjectOfType<RewardPageController>().longestComboTextField.text);
 		Assert.Equal(3, PlayerPrefs.GetInt(Pid + "w_0_m_16_stars"));
 		Assert.Equal(game.BonusMoneyCollected, PlayerPrefs.GetInt(Pid + "cheathere"));
 		Assert.Equal(best, PlayerPrefs.GetInt(Pid + "w_0_m_16_bscore"));
