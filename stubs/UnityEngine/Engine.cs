@@ -154,13 +154,9 @@ namespace UnityEngine
 		{
 			Time.Advance(dt);
 			Input.BeginFrame();
+			StartPass();
 			Physics.Step(Time.deltaTime);
-			foreach (MonoBehaviour mb in Behaviours())
-				if (!mb.started && Live(mb))
-				{
-					mb.started = true;
-					Call(mb, "Start", null);
-				}
+			StartPass();
 			foreach (MonoBehaviour mb in Behaviours())
 				if (mb.started && Live(mb)) Call(mb, "Update", null);
 			RunCoroutines(false);
@@ -172,6 +168,17 @@ namespace UnityEngine
 				if (mb.started && Live(mb)) Call(mb, "LateUpdate", null);
 			RunCoroutines(true);
 			EndOfFrame();
+		}
+
+		// Start runs before any of a behaviour's updates, the physics step and its contacts included
+		static void StartPass()
+		{
+			foreach (MonoBehaviour mb in Behaviours())
+				if (!mb.started && Live(mb))
+				{
+					mb.started = true;
+					Call(mb, "Start", null);
+				}
 		}
 
 		static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.go.activeInHierarchy; }
